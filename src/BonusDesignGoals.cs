@@ -924,12 +924,12 @@ public class BonusDesignGoals {
 			return BonusResult.Neutral;
 		}
 		
-		// Every pass of the loop reads slot 2 of each row, so only slot 2 decides the result.
+		// Every pass of the loop reads slot i of each row, so every slot decides the result.
 		for(int i = 1; i <= 6; i++){
-			if( list1.ByID(2).PlantType != "PotEPlant2" ||
-			   list2.ByID(2).PlantType != "BedEPlant2" ||
-			   list3.ByID(2).PlantType != "WaterEPlant1" ||
-			   list4.ByID(2).PlantType != "SpecialEPlant1"
+			if( list1.ByID(i).PlantType != "PotEPlant2" ||
+			   list2.ByID(i).PlantType != "BedEPlant2" ||
+			   list3.ByID(i).PlantType != "WaterEPlant1" ||
+			   list4.ByID(i).PlantType != "SpecialEPlant1"
 			){
 				return BonusResult.Fail;
 			}

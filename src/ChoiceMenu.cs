@@ -112,7 +112,7 @@ public class ChoiceMenu : MonoBehaviour {
 ShowButtons(true, plant.AvailablePlantLevel, plant.GrownLevel, plant.OriginalBalanceID);
 		} else if (obj is StandSwitch) {
 			StandSwitch sw = (StandSwitch)obj;
-			ShowButtons(true, sw.AvailableLevels, sw.SwitchCurResId, sw.getOriginalBalanceID(), true, sw.AvailableResources);
+			ShowButtons(true, sw.AvailableLevels, sw.SwitchCurResId + 1, sw.getOriginalBalanceID(), true, sw.AvailableResources);
 		}
 	}
 	//Nastavenie ikon z aktualneho setu do buttonov
@@ -238,7 +238,6 @@ ShowButtons(true, plant.AvailablePlantLevel, plant.GrownLevel, plant.OriginalBal
 	}
 	public void Show(StandSwitch target, bool enabled = true) { 
 		// Switch resource IDs are offset by one here to match the 1-based button levels.
-		// UpdateInternal passes SwitchCurResId without that +1.
 		Show(target, enabled, target.AvailableLevels, target.SwitchCurResId + 1, target.getOriginalBalanceID(), true, target.AvailableResources);
 	}
 	public void Show(Plant target, bool enabled = true) {

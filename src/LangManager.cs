@@ -155,9 +155,8 @@ public class LangManager : Singleton<LangManager>
         if (!allowNL)
             text = text.Replace('\n', ' ');
 
-        // Double spaces left by empty placeholders are removed completely, not reduced to one
-        // space.
-        text = text.Replace("  ", string.Empty);
+        // Double spaces left by empty placeholders are reduced to one space.
+        text = text.Replace("  ", " ");
 
         return text;
     }

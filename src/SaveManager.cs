@@ -114,7 +114,7 @@ public class SaveManager : Singleton<SaveManager>
 			PlayerPrefs.SetInt("tutorials", DEFAULT_TUTORIALS);
 
 		if (!PlayerPrefs.HasKey("progressbars"))
-			PlayerPrefs.SetFloat("progressbars", DEFAULT_PROGRESSBARS);
+			PlayerPrefs.SetInt("progressbars", DEFAULT_PROGRESSBARS);
 
 		if (!PlayerPrefs.HasKey("currentPlayer")) {
 			CurrentPlayer = string.Empty;

@@ -1,0 +1,9 @@
+/// <summary>
+/// Outcome of a level's bonus design rule; BonusDesignGoals parses it back by name.
+/// </summary>
+public enum BonusResult
+{
+    Neutral,
+    Complete,
+    Fail
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+/// <summary>
+/// The coin a raft carries in coin frenzy, collected like a resource. SetCoins picks which of the children "Coin", "Coin2"
+/// and "Coin3" it shows (and its balance entry of that name, where there is one); "" picks none.
+/// </summary>
+public class CoinRaft : Obstacle
+{
+    private static readonly string[] COIN_NAMES = { "Coin", "Coin2", "Coin3" };
+
+    private string m_CoinName = string.Empty;
+
+    public void SetCoins(string coinName)
+    {
+        m_CoinName = coinName;
+        if (coinName != string.Empty && BalanceManager.Instance.GetObjectBalance(coinName) != null)
+        {
+            switchSubType(coinName, false, false);
+        }
+    }
+
+    public void ShowCoin()
+    {
+        foreach (string coinName in COIN_NAMES)
+        {
+            Transform coin = transform.FindChild(coinName);
+            if (coin != null)
+            {
+                Utils.SetVisible(coin.gameObject, coinName == m_CoinName);
+            }
+        }
+    }
+
+    public void HideCoin()
+    {
+        foreach (string coinName in COIN_NAMES)
+        {
+            Transform coin = transform.FindChild(coinName);
+            if (coin != null)
+            {
+                Utils.SetVisible(coin.gameObject, false);
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// What a creature knows of itself from the balance.
+/// </summary>
+public class CreatureData
+{
+    public CreatureBalance Balance;
+}
