@@ -162,7 +162,18 @@ public class Obstacle : ObjectBase
         {
             return;
         }
+        // One that can't be done now says why (a choice menu opens inactive, to turn active once it can be done).
+        if (!canBeDone())
+        {
+            ShowInactiveChoiceMenu();
+            return;
+        }
         scheduleAction();
+    }
+
+    private bool canBeDone()
+    {
+        return ParentField != null && ParentField.IsReachable && hasEnoughHumanResorces() && canAffordAction(true);
     }
 
     protected virtual void scheduleAction()
@@ -171,7 +182,7 @@ public class Obstacle : ObjectBase
         {
             return;
         }
-        if (ParentField == null || !ParentField.IsReachable || !hasEnoughHumanResorces() || !canAffordAction(true))
+        if (!canBeDone())
         {
             ShowInactiveChoiceMenu();
             return;

@@ -179,6 +179,8 @@ public class SecurityguardThiefMode : CreatureBase {
 		if(IsInvoking("EndIdleAction")) {
 			CancelInvoke("EndIdleAction");
 		}
+		CancelInvoke("MoveToTheNextGoal");
+		CancelInvoke("BeginPatroling");
 		m_ActingRandomly = false;
 		m_path.Clear();
 		m_data = null;

@@ -54,11 +54,13 @@ public class VillaFixWindow : MonoBehaviour
         hide();
     }
 
-    // Level 0 shows the upgrade before a design is chosen.
+    // Level 0 shows the upgrade before a design is chosen; a level above 0 previews that design.
     public void showInfo(VillaUpgradeElement upgrade, int level)
     {
         m_Upgrade = upgrade;
         m_Level = level;
+        if (level > 0)
+            upgrade.fadeInUpgrade(level);
 
         SetText(m_NameText, upgrade.FixWindowName ?? Singleton<LangManager>.Instance.GetText(upgrade.name));
         SetText(m_CostText, upgrade.Data != null ? upgrade.Data.UpgradeCost.ToString() : string.Empty);

@@ -539,10 +539,9 @@ public class VillaGui : MonoBehaviour
     {
         m_ChoiceMenu.Hide();
 
-        // Bails when the cost is greater than or equal to the balance, so buying with exactly the
-        // money held is refused; the buy button filter in AddBuyButton and RefreshBuyButton uses
-        // strict greater than, so a button can show for an upgrade that cannot be bought here.
-        if (upgrade.Data.UpgradeCost >= SaveManager.Instance.ProfileData.VillaMoneyAmount)
+        // Bails when the cost is greater than the balance, as the buy button filter in AddBuyButton
+        // and RefreshBuyButton does, so exactly the money held buys it.
+        if (upgrade.Data.UpgradeCost > SaveManager.Instance.ProfileData.VillaMoneyAmount)
         {
             return;
         }

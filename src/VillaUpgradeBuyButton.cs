@@ -73,8 +73,10 @@ public class VillaUpgradeBuyButton : GuiBehavior
 		// Enable collision
 		if (isTrue)
 			Invoke("SetCollider", FADE_TIME);
-		else
+		else {
+			CancelInvoke("SetCollider");
 			enableCollision(false);
+		}
 	}
 
 	public void SetCollider()

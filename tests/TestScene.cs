@@ -125,7 +125,13 @@ public static class TestScene
         public ChoiceMenu Menu;
     }
 
-    public static A01 BuildA01(bool storage = true)
+    public static A01 BuildA01(bool storage = true, params string[] vanFields)
+    {
+        return BuildA01(null, storage, vanFields);
+    }
+
+    /// <summary>As BuildA01, with more objects added by more before the level starts.</summary>
+    public static A01 BuildA01(System.Action<A01> more, bool storage = true, params string[] vanFields)
     {
         A01 level = new A01();
         new GameObject("Camera").AddComponent<Camera>();
@@ -147,6 +153,11 @@ public static class TestScene
         DynamicFields fields = van.AddComponent<DynamicFields>();
         fields.Keys.Add("balanceid");
         fields.Values.Add("van");
+        for (int i = 0; i + 1 < vanFields.Length; i += 2)
+        {
+            fields.Keys.Add(vanFields[i]);
+            fields.Values.Add(vanFields[i + 1]);
+        }
         van.AddComponent<HomeObject>();
         level.Van = van.AddComponent<Van>();
         level.Van.ParentField = level.Road[0];
@@ -158,6 +169,8 @@ public static class TestScene
             level.Storage.m_BuildIcon = new GameObject("StorageBuildIcon");
         }
         level.Plant = Obj<Plant>("PotAPlant1", new Vector3(50, -52, 0), "PotAPlant");
+        if (more != null)
+            more(level);
         Host.Frames(2);
         return level;
     }

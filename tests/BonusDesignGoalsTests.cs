@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class BonusDesignGoalsTests
+{
+    static void Choose(TestScene.A01 a, Plant plant, int button)
+    {
+        Host.Click(plant.transform.position);
+        Host.Advance(0.2f);
+        Host.Click(a.Menu.Buttons[button].transform.position);
+        Host.Advance(0.2f);
+    }
+
+    // J8: level a02's rule stays Neutral until its three pots are planted, then is Complete for types 2, 1, 2.
+    [Fact]
+    public void ALevelsRuleIsNeutralUntilAllSlotsArePlantedThenComplete()
+    {
+        TestScene.Begin("a02");
+        Plant[] p = new Plant[3];
+        TestScene.A01 a = TestScene.BuildA01(l =>
+        {
+            p[0] = l.Plant;
+            for (int i = 1; i < 3; i++)
+            {
+                TestScene.Link(l.Road[i + 2], TestScene.Field("Slot" + i, 100 + i * 50, -50));
+                p[i] = TestScene.Obj<Plant>("PotAPlant" + (i + 1), new Vector3(100 + i * 50, -52, 0), "PotAPlant");
+            }
+        });
+        Assert.Equal(BonusResult.Neutral, BonusDesignGoals.CurrentResult());
+
+        Choose(a, p[0], 1);
+        Choose(a, p[1], 0);
+        Choose(a, p[2], 1);
+        ActionFlowTests.RunUntil(() => p[0].GrownLevel == 2);
+        Assert.Equal(BonusResult.Neutral, BonusDesignGoals.CurrentResult());
+        ActionFlowTests.RunUntil(() => p[2].GrownLevel == 2, 30);
+        Assert.Equal("PotAPlant1", p[1].PlantType);
+        Assert.Equal(BonusResult.Complete, BonusDesignGoals.CurrentResult());
+        Assert.Empty(Host.Errors);
+    }
+
+    // bd_e09 wants every slot of its four rows at one type: any slot off gives Fail, an unplanted slot Neutral; a level with no rule is Neutral.
+    [Fact]
+    public void E09FailsForAnySlotOffAndANoRuleLevelIsNeutral()
+    {
+        TestScene.Begin("e09");
+        Dictionary<string, Plant> p = new Dictionary<string, Plant>();
+        string[] rows = { "PotE", "BedE", "WaterE", "SpecialE" };
+        int[] want = { 2, 2, 1, 1 };
+        for (int r = 0; r < 4; r++)
+            for (int i = 1; i <= 6; i++)
+                p[rows[r] + i] = TestScene.Obj<Plant>(rows[r] + "Plant" + i, new Vector3(i * 40, r * 40, 0), rows[r] + "Plant", 1);
+        Host.Frame();
+        for (int r = 0; r < 4; r++)
+            for (int i = 1; i <= 6; i++)
+                p[rows[r] + i].GrownLevel = want[r];
+        Assert.Equal(BonusResult.Complete, BonusDesignGoals.CurrentResult());
+
+        foreach (string slot in new[] { "PotE1", "BedE6", "WaterE3", "SpecialE2" })
+        {
+            int level = p[slot].GrownLevel;
+            p[slot].GrownLevel = 3 - level;
+            Assert.Equal(BonusResult.Fail, BonusDesignGoals.CurrentResult());
+            p[slot].GetComponent<FrameAssist>().Frame = 0;
+            Assert.Equal(BonusResult.Neutral, BonusDesignGoals.CurrentResult());
+            p[slot].GetComponent<FrameAssist>().Frame = 1;
+            p[slot].GrownLevel = level;
+        }
+        Assert.Equal(BonusResult.Complete, BonusDesignGoals.CurrentResult());
+        p["PotE1"].GrownLevel = 1;
+        Host.LoadedLevelName = "a01";
+        Assert.Equal(BonusResult.Neutral, BonusDesignGoals.CurrentResult());
+        Assert.Empty(Host.Errors);
+    }
+}
