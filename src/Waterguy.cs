@@ -57,6 +57,29 @@ public class Waterguy : Worker
         OnActionFinished(TargetObj);
     }
 
+    /// <summary>
+    /// Out of water, it goes to a free built pump, which stays reserved until its water run ends.
+    /// </summary>
+    public override void OnActionFinished(ObjectBase obj)
+    {
+        Pump pump = null;
+        if (m_Water < 1 && !isCarrying()) {
+            foreach (Pump candidate in FindObjectsOfType<Pump>()) {
+                if (!candidate.isDead() && !candidate.Reserved) {
+                    pump = candidate;
+                    break;
+                }
+            }
+        }
+        if (pump == null) {
+            base.OnActionFinished(obj);
+            return;
+        }
+        EndAction();
+        pump.Reserved = true;
+        GoToAction(pump);
+    }
+
     public override void OnArrival(Field field)
     {
         if (Busy && TargetObj != null && m_Water > 0 && TargetObj.getRemainingWaterCost() > 0) {

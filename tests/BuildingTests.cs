@@ -440,7 +440,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Pump: built by a click; a Waterguy reaching the built pump is filled by its spawner's run, whose end frees the pump
+    // J12 Pump: built by a click; a Waterguy out of water reserves the built pump and is filled by its spawner's run, whose end frees the pump
     [Fact]
     public void ABuiltPumpRefillsTheWaterguyThatComes()
     {
@@ -449,7 +449,9 @@ public class BuildingTests
         pump.gameObject.AddComponent<WaterSpawner>();
         pump.m_BuildIcon = Icon();
         Obstacle puddle = Put<Obstacle>(Side(a, 4, 50), "WaterAPlantWater");
-        Waterguy wg = (UnityEngine.Object.Instantiate(Prefab<Waterguy>("waterguy"), a.Road[1].transform.position, Quaternion.identity) as GameObject).GetComponent<Waterguy>();
+        GameObject prefab = Prefab<Waterguy>("waterguy");
+        prefab.GetComponent<Waterguy>().m_WaterCapacity = 1;
+        Waterguy wg = (UnityEngine.Object.Instantiate(prefab, a.Road[1].transform.position, Quaternion.identity) as GameObject).GetComponent<Waterguy>();
         wg.setHome(a.Van.GetComponent<HomeObject>());
         wg.ParentField = a.Road[1];
         Res.AddHumanResource(HumanResourceType.Waterguy, wg);
@@ -459,15 +461,11 @@ public class BuildingTests
         Tap(puddle);
         Run(() => !pump.isDead() && !puddle.isDead());
         Assert.False(Shown(pump.m_BuildIcon));
-        Assert.Equal(2, wg.GetWater());
-
-        pump.Reserved = true;
-        wg.GoToAction(pump);
         Run(() => wg.WorkInProgress);
         Assert.Equal(pump.ParentField, wg.ParentField);
         Assert.True(pump.Reserved);
         Run(() => !pump.Reserved);
-        Assert.Equal(3, wg.GetWater());
+        Assert.Equal(1, wg.GetWater());
         Assert.False(wg.Busy);
         Run(() => wg.IsAtHome);
         Assert.Empty(Host.Errors);

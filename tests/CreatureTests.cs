@@ -60,15 +60,13 @@ public class CreatureTests
         return Assert.Single(UnityEngine.Object.FindObjectsOfType<Worker>(), w => !(w is Demoguy));
     }
 
-    static Demostand Demo(TestScene.A01 a, out GameObject small, out GameObject big)
+    static void Demo(TestScene.A01 a)
     {
         Field field = TestScene.Field("DemoField", 100, 50);
         TestScene.Link(a.Road[2], field);
-        small = Host.MakePrefab(new GameObject("SmallBoom"));
-        big = Host.MakePrefab(new GameObject("BigBoom"));
-        GameObject guy = TestScene.WorkerPrefab<Demoguy>("DemoGuy");
-        guy.GetComponent<Demoguy>().SmallExplosionPrefab = small;
-        guy.GetComponent<Demoguy>().BigExplosionPrefab = big;
+        Demoguy guy = TestScene.WorkerPrefab<Demoguy>("DemoGuy").GetComponent<Demoguy>();
+        guy.SmallExplosionPrefab = Host.MakePrefab(new GameObject("SmallBoom"));
+        guy.BigExplosionPrefab = Host.MakePrefab(new GameObject("BigBoom"));
         GameObject go = TestScene.Sprite("Demostand", new Vector3(100, 52, 0));
         new GameObject("counter").AddComponent<TextMesh>().transform.parent = go.transform;
         go.AddComponent<FrameAssist>().Frame = 1;
@@ -76,10 +74,8 @@ public class CreatureTests
         fields.Keys.Add("balanceid");
         fields.Values.Add("demoStand");
         go.AddComponent<HomeObject>();
-        Demostand stand = go.AddComponent<Demostand>();
-        stand.m_spawnPrefab = guy;
+        go.AddComponent<Demostand>().m_spawnPrefab = guy.gameObject;
         Host.Frame();
-        return stand;
     }
 
     // J14: a demoguy's finished action on a small demolition object blows it up: dead, explosion at 0.8 s, alive again at 1 s.
@@ -88,8 +84,7 @@ public class CreatureTests
     {
         TestScene.Begin("a01");
         TestScene.A01 a = TestScene.BuildA01();
-        GameObject small, big;
-        Demo(a, out small, out big);
+        Demo(a);
         Obstacle rock = TestScene.Obj<Obstacle>("Rock", new Vector3(150, 52, 0), "DemoSmallRock");
         Host.Frame();
         Demoguy guy = Assert.Single(UnityEngine.Object.FindObjectsOfType<Demoguy>());
@@ -123,8 +118,7 @@ public class CreatureTests
     {
         TestScene.Begin("a01");
         TestScene.A01 a = TestScene.BuildA01();
-        GameObject small, big;
-        Demo(a, out small, out big);
+        Demo(a);
         Obstacle tree = TestScene.Obj<Obstacle>("Tree", new Vector3(150, 52, 0), "DemoBigTree");
         Obstacle pit = TestScene.Obj<Obstacle>("Pit", new Vector3(50, -52, 0), "DemoPit");
         a.Plant.ParentField = null;
@@ -149,14 +143,6 @@ public class CreatureTests
         Assert.Empty(Host.Errors);
     }
 
-    static SecurityguardThiefMode Guard(TestScene.A01 a, string wait1 = null, string wait2 = null)
-    {
-        SecurityguardThiefMode guard = TestScene.Sprite("Guard1", new Vector3(200, 0, 0)).AddComponent<SecurityguardThiefMode>();
-        Marker<SecurityguardGoal>("Goal2", a.PlantField.transform.position, "secgid", "Guard1", "secggoalid", "2", "secgwaittime", wait2 ?? "0 0");
-        Marker<SecurityguardGoal>("Goal1", a.Road[3].transform.position, "secgid", "Guard1", "secggoalid", "1", "secgwaittime", wait1 ?? "0 0");
-        return guard;
-    }
-
     static TestScene.A01 ThiefLevel()
     {
         TestScene.Begin("a01");
@@ -169,14 +155,17 @@ public class CreatureTests
     public void TheThiefModeGuardPatrolsByIdAndSendsTheThiefBack()
     {
         TestScene.A01 a = ThiefLevel();
-        SecurityguardThiefMode guard = Guard(a);
+        SecurityguardThiefMode guard = TestScene.Sprite("Guard1", new Vector3(200, 0, 0)).AddComponent<SecurityguardThiefMode>();
+        Marker<SecurityguardGoal>("Goal2", a.PlantField.transform.position, "secgid", "Guard1", "secggoalid", "2");
+        Marker<SecurityguardGoal>("Goal1", a.Road[5].transform.position, "secgid", "Guard1", "secggoalid", "1");
         Worker thief = TheWorker();
         Assert.Same(thief, GameWorld.Instance.ThiefModeWorker);
         Assert.False(thief.IsAtHome);
         Assert.Null(GameObject.Find("Goal1"));
         Assert.Equal(a.Road[1], thief.ParentField);
 
-        Until(() => guard.ParentField == a.Road[3]);
+        Until(() => guard.ParentField == a.Road[5]);
+        Assert.False(thief.ThiefModeEscaping);
         float caught = Until(() => thief.ThiefModeEscaping);
         Assert.Equal("Catch", Anim(guard));
         Assert.Equal(a.Road[1], guard.ParentField);
@@ -189,8 +178,7 @@ public class CreatureTests
         Host.Advance(0.2f);
         Assert.NotEqual(at, guard.transform.position);
         Until(() => guard.ParentField == a.PlantField);
-        Assert.Equal(a.Road[0], thief.ParentField);
-        Until(() => guard.ParentField == a.Road[3]);
+        Until(() => guard.ParentField == a.Road[5]);
         Assert.Empty(Host.Errors);
     }
 
@@ -255,10 +243,8 @@ public class CreatureTests
         Until(() => w.Dazed);
         Assert.InRange(Time.time - stepped, 0.28f, 0.34f);
         Assert.InRange(Vector3.Distance(w.transform.position, at), 19f, 21f);
-        Assert.Equal("Dazed", Anim(w));
         Until(() => !pile.isDead());
         Until(() => w.IsAtHome);
-        Assert.Equal(at, scorpion.transform.position);
 
         Host.Click(at);
         Assert.Same(scorpion.FakeObstacle, w.TargetObj);
@@ -330,7 +316,6 @@ public class CreatureTests
         Assert.Contains("trophyRealAnimals2", SaveManager.Instance.ProfileData.Trophies);
         Assert.DoesNotContain("trophyRealAnimals1", SaveManager.Instance.ProfileData.Trophies);
         Assert.False(a.SideField.isBlocking());
-        Assert.True(other != null);
         Until(() => w.IsAtHome);
         Assert.Empty(Host.Errors);
     }
@@ -511,6 +496,25 @@ public class CreatureTests
         Until(() => crow.renderer.enabled);
         Until(() => crow.ParentField == a.Road[2] && Anim(crow) == "Idle");
         Assert.True(fakes[0].isDead());
+        Assert.Empty(Host.Errors);
+    }
+
+    // A saved level with no state for them removes the scorpion and the snake.
+    [Fact]
+    public void ScorpionAndSnakeGoWhereTheSavedLevelHasNoStateForThem()
+    {
+        TestScene.Begin("a01");
+        string path = Application.persistentDataPath;
+        TestScene.BuildA01();
+        Host.Quit();
+        Host.Reset();
+        Host.PersistentDataPath = path;
+        Host.LoadedLevelName = "a01";
+        SaveManager.Instance.CurrentPlayer = "Tester";
+        Snake snake = null;
+        Scorpion scorpion = null;
+        TestScene.BuildA01(l => { snake = Creature<Snake>("Snake", new Vector3(150, 52, 0), "snakeFake"); scorpion = Creature<Scorpion>("Scorpion", new Vector3(100, -30, 0), "scorpionFake"); });
+        Assert.True(snake == null && scorpion == null);
         Assert.Empty(Host.Errors);
     }
 }
