@@ -13,11 +13,6 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
         public static readonly List<string> Errors = new List<string>();
         public static readonly List<string> GuiLabels = new List<string>();
-        public static readonly List<string> GuiButtons = new List<string>();
-
-        public static event Action OnReset;
-        public static event Action OnFrame;
-        public static event Action<string> OnLevelLoaded;
 
         public static string LoadedLevelName
         {
@@ -36,8 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool QuitRequested { get { return Application.s_QuitAsked; } }
-
         public static void Reset()
         {
             StandInScene.Reset();
@@ -49,10 +42,8 @@ namespace UnityEngine
             OpenedUrls.Clear();
             Errors.Clear();
             Application.s_LoadedLevelName = "";
-            Application.s_QuitAsked = false;
             PlayerPrefs.Forget();
             Seed(0);
-            OnReset?.Invoke();
         }
 
         public static void Seed(int seed) { Random.s_Random = new System.Random(seed); }
@@ -61,7 +52,6 @@ namespace UnityEngine
         {
             Time.s_FrameCount++;
             Time.s_Real += DeltaTime;
-            Time.s_Unscaled = DeltaTime;
             Time.s_DeltaTime = DeltaTime * Time.timeScale;
             Time.s_Time += Time.s_DeltaTime;
             Input.BeginFrame();
@@ -80,7 +70,6 @@ namespace UnityEngine
             StandInScene.Broadcast("Update");
             StandInScheduler.RunInvokes();
             StandInScheduler.Run();
-            OnFrame?.Invoke();
             StandInScene.Broadcast("LateUpdate");
             StandInScene.Broadcast("OnGUI");
             StandInScene.EndOfFrame();
@@ -102,24 +91,16 @@ namespace UnityEngine
         }
 
         // Mouse and keys take effect during the next Frame().
-        public static Vector3 MousePosition
-        {
-            get { return Input.s_MousePosition; }
-            set { Input.s_MousePosition = value; }
-        }
-
         public static void MouseDown(Vector3 world)
         {
             Input.s_MousePosition = world;
             Input.s_NextDown = true;
-            Input.s_Held = true;
         }
 
         public static void MouseUp(Vector3 world)
         {
             Input.s_MousePosition = world;
             Input.s_NextUp = true;
-            Input.s_Held = false;
         }
 
         // Down during one frame, up during the next; runs both frames.
@@ -139,7 +120,7 @@ namespace UnityEngine
         {
             StandInScene.SendToAll("OnApplicationQuit");
             PlayerPrefs.Save();
-            StandInScene.Unload(true);
+            StandInScene.Unload();
         }
 
         // Takes go (and its children) out of the scene: not found, no messages. Call it before adding components,
@@ -157,10 +138,5 @@ namespace UnityEngine
         {
             return new Sprite { name = name, bounds = new Bounds(Vector3.zero, size) };
         }
-
-        // The size of a renderer without a sprite (a MeshRenderer, a TextMesh's renderer), before scaling.
-        public static void SetSize(Renderer renderer, Vector3 size) { renderer.m_Size = size; }
-
-        internal static void RaiseLevelLoaded(string level) { OnLevelLoaded?.Invoke(level); }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
                 StandInScene.EnabledChanged(this);
             }
         }
-        public bool isActiveAndEnabled { get { return m_BehEnabled && IsAlive(m_OwnerObject) && m_OwnerObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -30,14 +29,9 @@ namespace UnityEngine
 
         public MonoBehaviour() { }
 
-        public void Invoke(string methodName, float time) { StandInScheduler.AddInvoke(this, methodName, time, 0f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            StandInScheduler.AddInvoke(this, methodName, time, Math.Max(repeatRate, 0.0001f));
-        }
+        public void Invoke(string methodName, float time) { StandInScheduler.AddInvoke(this, methodName, time); }
         public void CancelInvoke() { StandInScheduler.CancelInvokes(this, null); }
         public void CancelInvoke(string methodName) { StandInScheduler.CancelInvokes(this, methodName); }
-        public bool IsInvoking() { return StandInScheduler.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return StandInScheduler.IsInvoking(this, methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return StandInScheduler.Start(this, routine, null); }
@@ -56,11 +50,6 @@ namespace UnityEngine
             return StandInScheduler.Start(this, routine, methodName);
         }
         public void StopCoroutine(string methodName) { StandInScheduler.Stop(this, c => c.m_Name == methodName); }
-        public void StopCoroutine(IEnumerator routine) { StandInScheduler.Stop(this, c => ReferenceEquals(c.m_Routine, routine)); }
-        public void StopCoroutine(Coroutine routine) { StandInScheduler.Stop(this, c => ReferenceEquals(c, routine)); }
-        public void StopAllCoroutines() { StandInScheduler.Stop(this, c => true); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -109,28 +98,11 @@ namespace UnityEngine
             return found;
         }
 
-        internal static bool Has(MonoBehaviour mb, string name) { return Find(mb.GetType(), name, 0, null) != null; }
-
         internal static void Call(MonoBehaviour mb, string name)
         {
             MethodInfo m = Find(mb.GetType(), name, 0, null);
             if (m != null)
                 Invoke(m, mb, null);
-        }
-
-        internal static bool Send(MonoBehaviour mb, string name, object arg)
-        {
-            MethodInfo m = Find(mb.GetType(), name, 1, arg);
-            if (m != null)
-            {
-                Invoke(m, mb, new[] { arg });
-                return true;
-            }
-            m = Find(mb.GetType(), name, 0, null);
-            if (m == null)
-                return false;
-            Invoke(m, mb, null);
-            return true;
         }
 
         // As in Unity, an exception in a message is logged and the frame goes on (Host.Errors keeps it).
@@ -154,7 +126,7 @@ namespace UnityEngine
         {
             public MonoBehaviour Target;
             public string Name;
-            public float Due, Repeat;
+            public float Due;
         }
 
         private const float Eps = 1e-4f;
@@ -167,9 +139,9 @@ namespace UnityEngine
             s_Coroutines.Clear();
         }
 
-        internal static void AddInvoke(MonoBehaviour mb, string name, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour mb, string name, float delay)
         {
-            s_Invokes.Add(new PendingInvoke { Target = mb, Name = name, Due = Time.time + Math.Max(delay, 0f), Repeat = repeat });
+            s_Invokes.Add(new PendingInvoke { Target = mb, Name = name, Due = Time.time + Math.Max(delay, 0f) });
         }
 
         internal static void CancelInvokes(MonoBehaviour mb, string name)
@@ -188,10 +160,7 @@ namespace UnityEngine
             {
                 if (!s_Invokes.Contains(i) || i.Due > Time.time + Eps)
                     continue;
-                if (i.Repeat > 0f)
-                    i.Due += i.Repeat;
-                else
-                    s_Invokes.Remove(i);
+                s_Invokes.Remove(i);
                 if (i.Target.m_ObjDestroyed)
                     continue;
                 MethodInfo m = StandInMessages.Find(i.Target.GetType(), i.Name, 0, null);

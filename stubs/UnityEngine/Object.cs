@@ -13,7 +13,6 @@ namespace UnityEngine
         internal bool m_ObjDestroyed;
 
         public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
-        public int GetInstanceID() { return m_InstanceId; }
 
         internal virtual Object CloneAsset()
         {
@@ -41,15 +40,8 @@ namespace UnityEngine
             return StandInScene.Instantiate(original, position, rotation);
         }
 
-        public static void Destroy(Object obj) { StandInScene.Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float delay) { StandInScene.Destroy(obj, delay); }
+        public static void Destroy(Object obj) { StandInScene.Destroy(obj); }
         public static void DestroyImmediate(Object obj) { StandInScene.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (IsAlive(go))
-                go.transform.root.gameObject.m_KeepOnLoad = true;
-        }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type)
@@ -65,7 +57,6 @@ namespace UnityEngine
                 found.Add((T)o);
             return found.ToArray();
         }
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(StandInScene.FindAll(type)).ToArray(); }
     }
 
     public class Component : Object
@@ -78,36 +69,22 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
         public override string name { get { return m_OwnerObject.name; } set { m_OwnerObject.name = value; } }
-        public string tag { get { return m_OwnerObject.tag; } set { m_OwnerObject.tag = value; } }
-        public bool CompareTag(string tag) { return m_OwnerObject.CompareTag(tag); }
 
         public T GetComponent<T>() { return m_OwnerObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_OwnerObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_OwnerObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_OwnerObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_OwnerObject.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_OwnerObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_OwnerObject.GetComponentInParent<T>(); }
-
-        public void SendMessage(string methodName) { m_OwnerObject.SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { m_OwnerObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_OwnerObject.SendMessage(methodName, value, options); }
 
         internal virtual void OnAdded() { }
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
         internal bool m_IsPrefab;
-        internal bool m_KeepOnLoad;
         private readonly Transform m_Transform;
-        private string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -125,8 +102,6 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
         public int layer { get; set; }
-        public string tag { get { return m_Tag; } set { m_Tag = value; } }
-        public bool CompareTag(string tag) { return m_Tag == tag; }
 
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy
@@ -195,16 +170,6 @@ namespace UnityEngine
             CollectInChildren(this, includeInactive, list);
             return list.ToArray();
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; (object)t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null)
-                    return c;
-            }
-            return default(T);
-        }
 
         private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> list)
         {
@@ -215,19 +180,6 @@ namespace UnityEngine
                     list.Add(t);
             foreach (Transform child in go.m_Transform.m_Children)
                 CollectInChildren(child.gameObject, includeInactive, list);
-        }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            if (activeInHierarchy)
-                foreach (Component c in m_Components.ToArray())
-                    if (c is MonoBehaviour mb && !c.m_ObjDestroyed)
-                        received |= StandInMessages.Send(mb, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
         }
 
         public static GameObject Find(string name) { return StandInScene.Find(name); }
@@ -246,7 +198,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -263,9 +214,6 @@ namespace UnityEngine
         {
             get { return (object)m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
         }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 local) { return position + rotation * Vector3.Scale(lossyScale, local); }
         public Vector3 InverseTransformPoint(Vector3 world)
@@ -275,15 +223,10 @@ namespace UnityEngine
         }
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public void Translate(Vector3 translation) { position += rotation * translation; }
-        public void Rotate(Vector3 eulers) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-        public Transform root { get { Transform t = this; while ((object)t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount { get { return m_Children.Count; } }
-        public Transform GetChild(int index) { return m_Children[index]; }
 
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (ReferenceEquals(newParent, m_Parent))
@@ -328,7 +271,6 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string path) { return Find(path); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; (object)t != null; t = t.m_Parent) if (ReferenceEquals(t, p)) return true; return false; }
 
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
     }

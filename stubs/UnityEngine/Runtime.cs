@@ -10,21 +10,19 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static float s_Time, s_DeltaTime, s_Unscaled, s_Real, s_FixedTime;
+        internal static float s_Time, s_DeltaTime, s_Real, s_FixedTime;
         internal static int s_FrameCount;
 
         public static float time { get { return s_Time; } }
         public static float deltaTime { get { return s_DeltaTime; } }
-        public static float unscaledDeltaTime { get { return s_Unscaled; } }
         public static float realtimeSinceStartup { get { return s_Real; } }
-        public static float fixedTime { get { return s_FixedTime; } }
         public static int frameCount { get { return s_FrameCount; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
 
         internal static void Reset()
         {
-            s_Time = s_DeltaTime = s_Unscaled = s_Real = s_FixedTime = 0f;
+            s_Time = s_DeltaTime = s_Real = s_FixedTime = 0f;
             s_FrameCount = 0;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
@@ -33,25 +31,19 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+        Escape = 27
     }
 
     public static class Input
     {
-        internal static bool s_Held, s_Down, s_Up, s_NextDown, s_NextUp;
+        internal static bool s_Down, s_Up, s_NextDown, s_NextUp;
         internal static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_NextKeys = new HashSet<KeyCode>();
         internal static Vector3 s_MousePosition;
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static bool GetMouseButton(int button) { return button == 0 && s_Held; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_Down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_Up; }
-        public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Keys.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
 
         internal static void BeginFrame()
         {
@@ -72,7 +64,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             EndFrame();
-            s_Held = s_NextDown = s_NextUp = false;
+            s_NextDown = s_NextUp = false;
             s_NextKeys.Clear();
             s_MousePosition = Vector3.zero;
         }
@@ -91,11 +83,8 @@ namespace UnityEngine
     {
         internal static string s_LoadedLevelName = "";
         internal static string s_PersistentDataPath;
-        internal static bool s_QuitAsked;
 
         public static string loadedLevelName { get { return s_LoadedLevelName; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
 
         public static string persistentDataPath
         {
@@ -114,7 +103,6 @@ namespace UnityEngine
             Host.LoadedLevels.Add(name);
             StandInScene.s_PendingLevel = name;
         }
-        public static void Quit() { s_QuitAsked = true; }
     }
 
     // Kept as JSON in a file under persistentDataPath, written on each change; int, float and string are kept apart.
@@ -163,7 +151,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Data.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue)
         {
@@ -188,12 +175,7 @@ namespace UnityEngine
     {
         public static bool isDebugBuild { get { return false; } }
 
-        public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
-        public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Error(message?.ToString()); }
-        public static void LogError(object message, Object context) { Error(message?.ToString()); }
         public static void LogException(Exception exception) { Error(exception.ToString()); }
         public static void LogException(Exception exception, Object context) { Error(exception.ToString()); }
 
@@ -211,7 +193,6 @@ namespace UnityEngine
         private static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Gui" };
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_Names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] ?? "" : ""; }
     }
 
     public static class GUILayout
@@ -222,7 +203,6 @@ namespace UnityEngine
         public static void Label(string text) { Host.GuiLabels.Add(text); }
         public static bool Button(string text)
         {
-            Host.GuiButtons.Add(text);
             return s_Clicks.Contains(text);
         }
         public static void BeginHorizontal() { s_Depth++; }
@@ -241,21 +221,17 @@ namespace UnityEngine
             s_Clicks.UnionWith(s_NextClicks);
             s_NextClicks.Clear();
             Host.GuiLabels.Clear();
-            Host.GuiButtons.Clear();
             s_Depth = 0;
         }
     }
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish,
-        Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+        Dutch, English, French, German, Italian, Portuguese, Russian, Spanish, Swedish, Unknown
     }
 
     // Only java.util.Locale is bridged: getDefault, US and getDisplayLanguage, answered from the machine's UI culture.
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         internal readonly CultureInfo m_Locale;
 
@@ -281,8 +257,6 @@ namespace UnityEngine
                 return (T)(object)new AndroidJavaObject(CultureInfo.GetCultureInfo("en-US"));
             throw new NotSupportedException("AndroidJavaObject." + fieldName + " is not bridged off the device");
         }
-
-        public void Dispose() { }
 
         // The English name of the culture's language, without the country: "German" for de-AT.
         private static string DisplayLanguage(CultureInfo c)

@@ -13,7 +13,6 @@ namespace UnityEngine
         private static readonly List<GameObject> s_Objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         private static readonly List<Object> s_PendingDestroy = new List<Object>();
-        private static readonly List<KeyValuePair<float, Object>> s_DelayedDestroy = new List<KeyValuePair<float, Object>>();
         internal static string s_PendingLevel;
 
         internal static void Register(GameObject go) { s_Objects.Add(go); }
@@ -30,7 +29,6 @@ namespace UnityEngine
             s_Objects.Clear();
             s_Behaviours.Clear();
             s_PendingDestroy.Clear();
-            s_DelayedDestroy.Clear();
             s_PendingLevel = null;
             StandInScheduler.Clear();
         }
@@ -173,13 +171,9 @@ namespace UnityEngine
             return null;
         }
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
-            if (!Object.IsAlive(obj))
-                return;
-            if (delay > 0f)
-                s_DelayedDestroy.Add(new KeyValuePair<float, Object>(Time.time + delay, obj));
-            else if (!s_PendingDestroy.Contains(obj))
+            if (Object.IsAlive(obj) && !s_PendingDestroy.Contains(obj))
                 s_PendingDestroy.Add(obj);
         }
 
@@ -255,20 +249,13 @@ namespace UnityEngine
         // End of frame: pending destroys, then a level change asked by Application.LoadLevel.
         internal static void EndOfFrame()
         {
-            foreach (var d in s_DelayedDestroy.ToArray())
-                if (d.Key <= Time.time + 1e-4f)
-                {
-                    s_DelayedDestroy.Remove(d);
-                    Destroy(d.Value, 0f);
-                }
             FlushDestroys();
             if (s_PendingLevel != null)
             {
                 string level = s_PendingLevel;
                 s_PendingLevel = null;
-                Unload(false);
+                Unload();
                 Application.s_LoadedLevelName = level;
-                Host.RaiseLevelLoaded(level);
             }
         }
 
@@ -283,9 +270,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void Unload(bool everything)
+        internal static void Unload()
         {
-            DestroyObjects(s_Objects.FindAll(go => !go.m_IsPrefab && (object)go.transform.parent == null && (everything || !go.m_KeepOnLoad)));
+            DestroyObjects(s_Objects.FindAll(go => !go.m_IsPrefab && (object)go.transform.parent == null));
             FlushDestroys();
         }
 
@@ -319,7 +306,6 @@ namespace UnityEngine
             var dst = new GameObject(src.name);
             dst.m_ActiveSelf = src.m_ActiveSelf;
             dst.layer = src.layer;
-            dst.tag = src.tag;
             map[src] = dst;
             map[src.transform] = dst.transform;
             dst.transform.localPosition = src.transform.localPosition;

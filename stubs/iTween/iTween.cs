@@ -24,7 +24,7 @@ public class iTween : MonoBehaviour
         easeInBack, easeOutBack, easeInOutBack
     }
 
-    public enum LoopType { none, loop, pingPong }
+    public enum LoopType { none, pingPong }
 
     private enum Mode { MoveTo, MoveBy, ScaleTo, RotateBy, FadeTo, ColorTo }
 
