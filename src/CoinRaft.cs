@@ -21,24 +21,22 @@ public class CoinRaft : Obstacle
 
     public void ShowCoin()
     {
-        foreach (string coinName in COIN_NAMES)
-        {
-            Transform coin = transform.FindChild(coinName);
-            if (coin != null)
-            {
-                Utils.SetVisible(coin.gameObject, coinName == m_CoinName);
-            }
-        }
+        showOnly(m_CoinName);
     }
 
     public void HideCoin()
+    {
+        showOnly(null);
+    }
+
+    private void showOnly(string shown)
     {
         foreach (string coinName in COIN_NAMES)
         {
             Transform coin = transform.FindChild(coinName);
             if (coin != null)
             {
-                Utils.SetVisible(coin.gameObject, false);
+                Utils.SetVisible(coin.gameObject, coinName == shown);
             }
         }
     }

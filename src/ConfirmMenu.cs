@@ -58,8 +58,6 @@ public class ConfirmMenu : MonoBehaviour
     private void SetShown(bool shown)
     {
         m_Visible = shown;
-        Utils.SetVisible(gameObject, shown);
-        foreach (Collider2D buttonCollider in GetComponentsInChildren<Collider2D>())
-            buttonCollider.enabled = shown;
+        Utils.SetShown(gameObject, shown);
     }
 }

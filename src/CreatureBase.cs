@@ -149,17 +149,11 @@ public class CreatureBase : StateBehaviour
             m_CreatureData.Balance.Speed = DEFAULT_SPEED;
         }
         UpdateSpeed();
-
-        Singleton<EventManager>.Instance.Bind(GameEvent.LevelFinished, this, (param) => OnLevelFinished());
-        Singleton<EventManager>.Instance.Bind(GameEvent.OutroDialogue, this, (param) => OnOutroDialogue());
     }
 
     protected virtual void OnDestroy()
     {
-        // The manager may already be gone during scene teardown.
-        if (Singleton<EventManager>.Instance) {
-            Singleton<EventManager>.Instance.Unbind(this);
-        }
+        Singleton<EventManager>.Instance.Unbind(this);
     }
 
     protected virtual void UpdateSpeed()
@@ -177,8 +171,8 @@ public class CreatureBase : StateBehaviour
     protected virtual void FixedUpdate()
     {
         if (m_data != null) {
-            float done = (Time.time - m_data.StartTime) * m_Speed * WORKER_SPEED_MOD / m_data.Length;
-            transform.position = Vector3.Lerp(m_data.Begin, m_data.End, done >= 1f ? 1f : done);
+            float done = (Time.time - m_data.StartTime) * GetSpeed() / m_data.Length;
+            transform.position = Vector3.Lerp(m_data.Begin, m_data.End, done);
             if (done >= 1f) {
                 Step();
             }
@@ -302,22 +296,19 @@ public class CreatureBase : StateBehaviour
         if (m_ParentField == null) {
             m_ParentField = Field.FindNearest(this);
         }
-        List<Field> fields = new List<Field>();
         m_PathCost = 0f;
         if (destination == null || m_ParentField == null) {
             return null;
         }
         if (m_ParentField == destination) {
-            return fields;
+            return new List<Field>();
         }
         PathfindingManager.Path path = Singleton<PathfindingManager>.Instance.FindPath(m_ParentField, destination, this);
         if (path == null) {
             return null;
         }
         // A path runs from its end back to its start.
-        foreach (Field field in path) {
-            fields.Add(field);
-        }
+        List<Field> fields = new List<Field>(path);
         fields.Reverse();
         fields.RemoveAt(0);
         m_PathCost = path.TotalCost;
@@ -390,8 +381,7 @@ public class CreatureBase : StateBehaviour
             return;
         }
         List<Field> path = m_CachedPath;
-        m_CachedPath = null;
-        m_CachedTarget = null;
+        clearCachedPath();
         FollowPath(path, TargetFieldOf(target));
     }
 
@@ -567,9 +557,9 @@ public class CreatureBase : StateBehaviour
             LookAt(by.transform.position);
         }
         setAnimation("Dazed");
-        // Timed on this creature, so the daze ends even if the biter is gone.
+        // Timed on this creature, not by this coroutine, so the daze ends even if the biter is gone.
         Invoke("EndDaze", duration);
-        yield return new WaitForSeconds(duration);
+        yield break;
     }
 
     private void EndDaze()

@@ -13,14 +13,12 @@ public class CreatureSfx
 
     public void Update(Transform where)
     {
-        if (string.IsNullOrEmpty(SFX)) {
+        if (string.IsNullOrEmpty(SFX) || Time.time < m_NextTime) {
             return;
         }
-        if (m_NextTime >= 0f && Time.time >= m_NextTime) {
+        if (m_NextTime >= 0f) {
             Singleton<AudioManager>.Instance.PlayFX(SFX, where);
         }
-        if (m_NextTime < 0f || Time.time >= m_NextTime) {
-            m_NextTime = Time.time + Random.Range(Interval.x, Interval.y);
-        }
+        m_NextTime = Time.time + Random.Range(Interval.x, Interval.y);
     }
 }

@@ -47,6 +47,7 @@ public class Crow : ObstacleCreature
         base.Awake();
         _sfx.SFX = "g_crow";
         _sfx.Interval = new Vector2(5.0f, 15.0f);
+        Singleton<EventManager>.Instance.Bind(GameEvent.LevelFinished, this, (param) => OnLevelFinished());
     }
 
     public void SetSpawner(CrowSpawner spawner)
@@ -123,10 +124,7 @@ public class Crow : ObstacleCreature
     private void FlyAway()
     {
         // Nobody came for it: the queued chase is dropped.
-        if (m_FakeObstacle.Chained) {
-            Singleton<ChainManager>.Instance.RemoveFromChainList(m_FakeObstacle);
-        }
-        m_FakeObstacle.FakeDead = false;
+        ReleaseFake();
         Escape();
     }
 

@@ -27,7 +27,6 @@ public class GuiBehavior : MonoBehaviour
         int guiLayer = LayerMask.NameToLayer("Gui");
         if (guiLayer >= 0)
             gameObject.layer = guiLayer;
-        m_MouseOver = false;
     }
 
     public virtual void OnSortedMouseUpAsButton()
@@ -55,9 +54,6 @@ public class GuiBehavior : MonoBehaviour
         if (!buttonCollider || !buttonCollider.enabled || !buttonRenderer)
             return false;
 
-        Bounds bounds = buttonRenderer.bounds;
-        Vector3 mouse = Input.mousePosition;
-        return Mathf.Abs(mouse.x - bounds.center.x) <= bounds.extents.x
-            && Mathf.Abs(mouse.y - bounds.center.y) <= bounds.extents.y;
+        return Utils.Covers(buttonRenderer.bounds, Input.mousePosition);
     }
 }

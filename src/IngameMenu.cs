@@ -15,7 +15,6 @@ public class IngameMenu : Singleton<IngameMenu>
     private static readonly string[] RESOURCE_NAMES = new string[] { "Tool", "Seed", "Wood", "Rock", "Cash" };
 
     public ChoiceMenu m_ChoiceMenu;
-    public TextMesh m_SubtitleText;
 
     private IngameSubtitles.SubtitleType m_Subtitle = IngameSubtitles.SubtitleType.None;
     private List<GameObject> m_Indicators = new List<GameObject>();
@@ -27,10 +26,7 @@ public class IngameMenu : Singleton<IngameMenu>
         get
         {
             if (!m_ChoiceMenu)
-            {
-                ChoiceMenu[] menus = FindObjectsOfType<ChoiceMenu>();
-                m_ChoiceMenu = menus.Length > 0 ? menus[0] : null;
-            }
+                m_ChoiceMenu = FindObjectOfType<ChoiceMenu>();
             return m_ChoiceMenu;
         }
     }
@@ -45,8 +41,6 @@ public class IngameMenu : Singleton<IngameMenu>
     {
         CancelInvoke("hideSubtitle");
         m_Subtitle = type;
-        if (m_SubtitleText)
-            m_SubtitleText.text = type == IngameSubtitles.SubtitleType.None ? string.Empty : Singleton<LangManager>.Instance.GetText("subtitle" + type);
         if (type != IngameSubtitles.SubtitleType.None)
             Invoke("hideSubtitle", SUBTITLE_TIME);
     }

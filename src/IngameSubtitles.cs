@@ -1,6 +1,6 @@
 /// <summary>
 /// The short messages the level shows at the bottom of the screen; IngameMenu.showSubtitle shows
-/// them with the text "subtitle" + type from the lang table.
+/// one for a few seconds.
 /// </summary>
 public class IngameSubtitles
 {

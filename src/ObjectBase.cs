@@ -97,10 +97,7 @@ public class ObjectBase : StateBehaviour
     protected virtual void OnDestroy()
     {
         RemoveObjectFromCollisionSet(this);
-        if (EventManager.Instance)
-        {
-            EventManager.Instance.Unbind(this);
-        }
+        EventManager.Instance.Unbind(this);
     }
 
     protected virtual void OnLevelFinished()
@@ -257,7 +254,7 @@ public class ObjectBase : StateBehaviour
         {
             return false;
         }
-        if (obstacle.CostsPaid)
+        if (obstacle.GaveResource)
         {
             return true;
         }

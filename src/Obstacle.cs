@@ -78,12 +78,8 @@ public class Obstacle : ObjectBase
     /// </summary>
     public bool GaveResource
     {
-        set { m_GaveResource = value; }
-    }
-
-    internal bool CostsPaid
-    {
         get { return m_GaveResource; }
+        set { m_GaveResource = value; }
     }
 
     /// <summary>
@@ -115,7 +111,7 @@ public class Obstacle : ObjectBase
 
     protected override void OnDestroy()
     {
-        if (Chained && ChainManager.Instance)
+        if (Chained)
         {
             ChainManager.Instance.RemoveFromChainList(this);
         }
@@ -141,8 +137,7 @@ public class Obstacle : ObjectBase
         {
             abortAction();
         }
-        resetCreatureCounters();
-        m_GaveResource = false;
+        resetForNextAction();
     }
 
     public override int GetRaycastPriority()
@@ -444,11 +439,11 @@ public class Obstacle : ObjectBase
         if (m_ActionCosts != null)
         {
             changeIncomingTnt(-1);
-        }
-        if (m_ActionCosts != null && m_GaveResource)
-        {
-            ResourceManager.Instance.SubtractAllResources(m_ActionCosts, m_ActionSpecialCosts, true, gameObject);
-            m_GaveResource = false;
+            if (m_GaveResource)
+            {
+                ResourceManager.Instance.SubtractAllResources(m_ActionCosts, m_ActionSpecialCosts, true, gameObject);
+                m_GaveResource = false;
+            }
         }
         m_ActionCosts = null;
         m_ActionSpecialCosts = null;

@@ -110,14 +110,20 @@ public class ObstacleCreature : CreatureBase
         m_FakeObstacle.FakeDead = false;
     }
 
+    // The fake can't be acted on any more, and an action queued on it is dropped.
+    protected void ReleaseFake()
+    {
+        m_FakeObstacle.FakeDead = false;
+        if (m_FakeObstacle.Chained) {
+            Singleton<ChainManager>.Instance.RemoveFromChainList(m_FakeObstacle);
+        }
+    }
+
     protected override void killYourself()
     {
         if (m_FakeObstacle != null) {
-            m_FakeObstacle.FakeDead = false;
+            ReleaseFake();
             m_FakeObstacle.clearFieldLock();
-            if (m_FakeObstacle.Chained) {
-                Singleton<ChainManager>.Instance.RemoveFromChainList(m_FakeObstacle);
-            }
             if (m_FakeObstacle.transform.parent != transform) {
                 Destroy(m_FakeObstacle.gameObject);
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// A player's profile, kept by SaveManager in Saves/&lt;player&gt;.sav: villa money and upgrades,
@@ -65,7 +66,7 @@ public class SaveData
             if (string.Equals(upgrade, name, StringComparison.OrdinalIgnoreCase))
                 return true;
             if (upgrade.Length > name.Length && upgrade.StartsWith(name, StringComparison.OrdinalIgnoreCase)
-                && IsDigits(upgrade.Substring(name.Length)))
+                && upgrade.Substring(name.Length).All(char.IsDigit))
                 return true;
         }
         return false;
@@ -80,15 +81,5 @@ public class SaveData
     public void RemoveUpgrade(string name)
     {
         Upgrades.RemoveAll(u => string.Equals(u, name, StringComparison.OrdinalIgnoreCase));
-    }
-
-    private static bool IsDigits(string text)
-    {
-        foreach (char c in text)
-        {
-            if (!char.IsDigit(c))
-                return false;
-        }
-        return true;
     }
 }

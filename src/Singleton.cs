@@ -14,10 +14,7 @@ public class Singleton<T> : StateBehaviour where T : MonoBehaviour
         {
             // A destroyed instance tests false, so a new scene gets its own manager.
             if (!s_Instance)
-            {
-                T[] found = FindObjectsOfType<T>();
-                s_Instance = found.Length > 0 ? found[0] : null;
-            }
+                s_Instance = FindObjectOfType<T>();
             if (!s_Instance)
             {
                 s_Instance = new GameObject(typeof(T).Name).AddComponent<T>();

@@ -86,13 +86,12 @@ public class SortedRaycastManager : Singleton<SortedRaycastManager>
 
     private static void addHit(Component c, int priority, Vector3 point, List<Component> hits, Dictionary<Component, int> priorities)
     {
-        if (priority < 0 || priorities.ContainsKey(c) || c.renderer == null || !c.renderer.enabled
+        if (priority < 0 || c.renderer == null || !c.renderer.enabled
             || (c.collider2D != null && !c.collider2D.enabled))
         {
             return;
         }
-        Bounds bounds = c.renderer.bounds;
-        if (Mathf.Abs(point.x - bounds.center.x) > bounds.extents.x || Mathf.Abs(point.y - bounds.center.y) > bounds.extents.y)
+        if (!Utils.Covers(c.renderer.bounds, point))
         {
             return;
         }

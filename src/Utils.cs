@@ -25,6 +25,21 @@ public static class Utils
             renderer.enabled = visible;
     }
 
+    // SetVisible, with the colliders of the object and its children taking clicks only while shown.
+    public static void SetShown(GameObject obj, bool shown)
+    {
+        SetVisible(obj, shown);
+        foreach (Collider2D collider in obj.GetComponentsInChildren<Collider2D>())
+            collider.enabled = shown;
+    }
+
+    // Whether the point lies inside the bounds on screen (depth is ignored).
+    public static bool Covers(Bounds bounds, Vector3 point)
+    {
+        return Mathf.Abs(point.x - bounds.center.x) <= bounds.extents.x
+            && Mathf.Abs(point.y - bounds.center.y) <= bounds.extents.y;
+    }
+
     // Like SetVisible, but walks the whole hierarchy, inactive children included.
     public static void SetVisibleRecursively(GameObject obj, bool visible)
     {

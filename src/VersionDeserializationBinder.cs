@@ -19,9 +19,6 @@ public sealed class VersionDeserializationBinder : SerializationBinder
 
     private static Assembly FindAssembly(AssemblyName name)
     {
-        if (name.Name == typeof(SaveData).Assembly.GetName().Name)
-            return typeof(SaveData).Assembly;
-
         foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
         {
             if (assembly.GetName().Name == name.Name)

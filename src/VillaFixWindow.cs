@@ -66,9 +66,7 @@ public class VillaFixWindow : MonoBehaviour
         SetText(m_CostText, upgrade.Data != null ? upgrade.Data.UpgradeCost.ToString() : string.Empty);
         SetText(m_LevelText, level > 0 ? level.ToString() : string.Empty);
 
-        Utils.SetVisible(gameObject, true);
-        foreach (Collider2D buttonCollider in GetComponentsInChildren<Collider2D>())
-            buttonCollider.enabled = true;
+        Utils.SetShown(gameObject, true);
         if (m_BuyButton && m_BuyButton.collider2D)
             m_BuyButton.collider2D.enabled = level > 0;
     }
@@ -86,9 +84,7 @@ public class VillaFixWindow : MonoBehaviour
         m_Upgrade = null;
         m_Level = 0;
         transform.position = m_HomePosition;
-        Utils.SetVisible(gameObject, false);
-        foreach (Collider2D buttonCollider in GetComponentsInChildren<Collider2D>())
-            buttonCollider.enabled = false;
+        Utils.SetShown(gameObject, false);
     }
 
     private void OnBuyClicked()

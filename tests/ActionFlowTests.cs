@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -7,36 +6,17 @@ public class ActionFlowTests
 {
     static ResourceManager Res { get { return ResourceManager.Instance; } }
 
-    internal static float RunUntil(Func<bool> done, float max = 15)
-    {
-        float end = Time.time + max;
-        while (!done())
-        {
-            Assert.True(Time.time < end, "timed out");
-            Host.Frame();
-        }
-        return Time.time;
-    }
-
-    static Worker TheWorker()
-    {
-        Worker[] workers = UnityEngine.Object.FindObjectsOfType<Worker>();
-        Assert.Single(workers);
-        return workers[0];
-    }
-
     // J13: a click on a wood pile sends the worker; it walks, works getWorkTime(), carries the wood to the storage, goes home.
     [Fact]
     public void AClickedPileIsWorkedAndItsGainsCarriedToTheStorage()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
+        TestScene.A01 a = TestScene.StartA01();
         a.Storage.makeAlive();
         Obstacle pile = TestScene.Obj<Obstacle>("WoodPile", new Vector3(150, 52, 0), "woodRes");
         Host.Frame();
         List<object> finished = new List<object>();
         EventManager.Instance.Bind(GameEvent.ObjectActionFinish, a.Van, finished.Add);
-        Worker w = TheWorker();
+        Worker w = TestScene.TheWorker();
         Vector3 start = w.transform.position;
 
         Host.Click(pile.transform.position);
@@ -47,20 +27,20 @@ public class ActionFlowTests
         Assert.NotEqual(start, walked);
         Host.Advance(0.5f);
         Assert.NotEqual(walked, w.transform.position);
-        float workStart = RunUntil(() => w.WorkInProgress);
+        float workStart = TestScene.RunUntil(() => w.WorkInProgress);
         Assert.Equal(a.SideField, w.ParentField);
         Assert.True(pile.isDead());
-        float workEnd = RunUntil(() => !pile.isDead());
+        float workEnd = TestScene.RunUntil(() => !pile.isDead());
         Assert.InRange(workEnd - workStart, 1.45f, 1.55f);
         Assert.Same(pile, Assert.Single(finished));
         Assert.Equal(new[] { 0, 0, 2, 0, 0 }, w.CarriedObjectCosts);
         Assert.Equal(5, Res.GetResource(ResourceType.Wood));
         Assert.Same(a.Storage, w.TargetObj);
 
-        RunUntil(() => !w.isCarrying());
+        TestScene.RunUntil(() => !w.isCarrying());
         Assert.Equal(a.Road[5], w.ParentField);
         Assert.Equal(7, Res.GetResource(ResourceType.Wood));
-        RunUntil(() => w.IsAtHome);
+        TestScene.RunUntil(() => w.IsAtHome);
         Assert.Equal(a.Road[0], w.ParentField);
         Assert.False(w.Busy);
         Assert.Single(finished);
@@ -71,18 +51,17 @@ public class ActionFlowTests
     [Fact]
     public void WithoutABuiltStorageTheGainsAreAddedAtOnce()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
+        TestScene.A01 a = TestScene.StartA01();
         Obstacle pile = TestScene.Obj<Obstacle>("WoodPile", new Vector3(150, 52, 0), "woodRes");
         Host.Frame();
-        Worker w = TheWorker();
+        Worker w = TestScene.TheWorker();
 
         Host.Click(pile.transform.position);
-        RunUntil(() => !pile.isDead());
+        TestScene.RunUntil(() => !pile.isDead());
         Assert.Equal(7, Res.GetResource(ResourceType.Wood));
         Assert.False(w.isCarrying());
         Assert.Null(w.TargetObj);
-        RunUntil(() => w.IsAtHome);
+        TestScene.RunUntil(() => w.IsAtHome);
         Assert.True(a.Storage.isDead());
         Assert.Empty(Host.Errors);
     }
@@ -91,9 +70,8 @@ public class ActionFlowTests
     [Fact]
     public void AnUnaffordableClickSendsNobodyAndShowsTheSubtitle()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
-        Worker w = TheWorker();
+        TestScene.A01 a = TestScene.StartA01();
+        Worker w = TestScene.TheWorker();
         Res.ChangeResource(ResourceType.Wood, 1);
 
         Host.Click(a.Storage.transform.position);
@@ -115,12 +93,9 @@ public class ActionFlowTests
     [Fact]
     public void TwoClicksGiveTheOneWorkerTwoTasksInOrder()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
-        Worker w = TheWorker();
-        Host.Click(a.Plant.transform.position);
-        Host.Advance(0.2f);
-        Host.Click(a.Menu.Buttons[1].transform.position);
+        TestScene.A01 a = TestScene.StartA01();
+        Worker w = TestScene.TheWorker();
+        a.Choose(a.Plant, 1);
         Host.Advance(0.2f);
         Host.Click(a.Storage.transform.position);
         Assert.Same(a.Plant, w.TargetObj);
@@ -129,15 +104,15 @@ public class ActionFlowTests
         Assert.Equal(2, Res.GetResource(ResourceType.Seed));
 
         bool wentHome = false;
-        RunUntil(() => { wentHome |= w.IsAtHome; return a.Plant.GrownLevel == 2; });
+        TestScene.RunUntil(() => { wentHome |= w.IsAtHome; return a.Plant.GrownLevel == 2; });
         Assert.False(wentHome);
         Assert.True(a.Storage.isDead());
         Assert.False(a.Storage.Chained);
         Assert.Same(a.Storage, w.TargetObj);
-        RunUntil(() => { wentHome |= w.IsAtHome; return !a.Storage.isDead(); });
+        TestScene.RunUntil(() => { wentHome |= w.IsAtHome; return !a.Storage.isDead(); });
         Assert.False(wentHome);
         Assert.Equal(a.Road[5], w.ParentField);
-        RunUntil(() => w.IsAtHome);
+        TestScene.RunUntil(() => w.IsAtHome);
         Assert.Equal(3, Res.GetResource(ResourceType.Wood));
         Assert.Empty(Host.Errors);
     }

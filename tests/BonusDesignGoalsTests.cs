@@ -4,14 +4,6 @@ using Xunit;
 
 public class BonusDesignGoalsTests
 {
-    static void Choose(TestScene.A01 a, Plant plant, int button)
-    {
-        Host.Click(plant.transform.position);
-        Host.Advance(0.2f);
-        Host.Click(a.Menu.Buttons[button].transform.position);
-        Host.Advance(0.2f);
-    }
-
     // J8: level a02's rule stays Neutral until its three pots are planted, then is Complete for types 2, 1, 2.
     [Fact]
     public void ALevelsRuleIsNeutralUntilAllSlotsArePlantedThenComplete()
@@ -23,18 +15,21 @@ public class BonusDesignGoalsTests
             p[0] = l.Plant;
             for (int i = 1; i < 3; i++)
             {
-                TestScene.Link(l.Road[i + 2], TestScene.Field("Slot" + i, 100 + i * 50, -50));
+                l.Side(i + 2, -50);
                 p[i] = TestScene.Obj<Plant>("PotAPlant" + (i + 1), new Vector3(100 + i * 50, -52, 0), "PotAPlant");
             }
         });
         Assert.Equal(BonusResult.Neutral, BonusDesignGoals.CurrentResult());
 
-        Choose(a, p[0], 1);
-        Choose(a, p[1], 0);
-        Choose(a, p[2], 1);
-        ActionFlowTests.RunUntil(() => p[0].GrownLevel == 2);
+        int[] types = { 2, 1, 2 };
+        for (int i = 0; i < 3; i++)
+        {
+            a.Choose(p[i], types[i] - 1);
+            Host.Advance(0.2f);
+        }
+        TestScene.RunUntil(() => p[0].GrownLevel == 2);
         Assert.Equal(BonusResult.Neutral, BonusDesignGoals.CurrentResult());
-        ActionFlowTests.RunUntil(() => p[2].GrownLevel == 2, 30);
+        TestScene.RunUntil(() => p[2].GrownLevel == 2, 30);
         Assert.Equal("PotAPlant1", p[1].PlantType);
         Assert.Equal(BonusResult.Complete, BonusDesignGoals.CurrentResult());
         Assert.Empty(Host.Errors);

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,32 +7,7 @@ public class BuildingTests
     static ResourceManager Res { get { return ResourceManager.Instance; } }
     static SaveData Profile { get { return Singleton<SaveManager>.Instance.ProfileData; } }
 
-    internal static void Run(Func<bool> done, float max = 20)
-    {
-        float end = Time.time + max;
-        while (!done())
-        {
-            Assert.True(Time.time < end, "timed out");
-            Host.Frame();
-        }
-    }
-
-    static TestScene.A01 Level(string special = null)
-    {
-        TestScene.Begin("a01");
-        if (special != null)
-            Singleton<LevelManager>.Instance.CurrentLevel.SpecialValue = special;
-        return TestScene.BuildA01();
-    }
-
-    // A field beside road field i (up or down), and a level object standing on it.
-    static Field Side(TestScene.A01 a, int i, float y)
-    {
-        Field f = TestScene.Field("F" + i + "_" + y, i * 50, y);
-        TestScene.Link(a.Road[i], f);
-        return f;
-    }
-
+    // A level object standing on field f.
     static T Put<T>(Field f, string id, int frame = 0, params string[] kv) where T : Component
     {
         return TestScene.Obj<T>(typeof(T).Name + f.name, f.transform.position + new Vector3(0, 2, 0), id, frame, kv);
@@ -42,15 +16,7 @@ public class BuildingTests
     static void Tap(Component c) { Host.Click(c.transform.position + new Vector3(0, 12, 0)); }
     static GameObject Icon() { return TestScene.Sprite("icon", new Vector3(0, 500, 0), 5, 5); }
     static bool Shown(GameObject go) { return go.renderer.enabled; }
-    static int Frame(Component c) { return c.GetComponent<FrameAssist>().Frame; }
     static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
-
-    static GameObject Prefab<T>(string name) where T : Component
-    {
-        GameObject prefab = Host.MakePrefab(TestScene.Sprite(name, Vector3.zero, 10, 20));
-        prefab.AddComponent<T>();
-        return prefab;
-    }
 
     static T Home<T>(Field f, string id, int frame, GameObject prefab) where T : Creaturestand
     {
@@ -63,27 +29,17 @@ public class BuildingTests
 
     static Demostand DemoStand(TestScene.A01 a)
     {
-        Field f = Side(a, 2, 50);
-        GameObject stand = TestScene.Sprite("Demostand", f.transform.position, 30, 30);
-        new GameObject("Counter").AddComponent<TextMesh>().transform.parent = stand.transform;
-        stand.AddComponent<FrameAssist>().Frame = 1;
-        DynamicFields fields = stand.AddComponent<DynamicFields>();
-        fields.Keys.Add("balanceid");
-        fields.Values.Add("demoStand");
-        stand.AddComponent<HomeObject>();
-        Demostand demo = stand.AddComponent<Demostand>();
-        demo.m_spawnPrefab = Prefab<Demoguy>("DemoGuy");
-        return demo;
+        return TestScene.DemoStand(a.Side(2, 50).transform.position, 1, TestScene.WorkerPrefab<Demoguy>("DemoGuy"));
     }
 
     // J12 Creaturestand/Securitystand: a built stand's guard at neighbour 0, homed and counted; building one spawns another; happy end
     [Fact]
     public void SecuritystandsSpawnTheirGuards()
     {
-        TestScene.A01 a = Level();
-        GameObject guard = Prefab<Securityguard>("guard");
-        Securitystand built = Home<Securitystand>(Side(a, 2, 50), "securityStand", 1, guard);
-        Securitystand empty = Home<Securitystand>(Side(a, 4, 50), "securityStand", 0, guard);
+        TestScene.A01 a = TestScene.StartA01();
+        GameObject guard = TestScene.WorkerPrefab<Securityguard>("guard");
+        Securitystand built = Home<Securitystand>(a.Side(2, 50), "securityStand", 1, guard);
+        Securitystand empty = Home<Securitystand>(a.Side(4, 50), "securityStand", 0, guard);
         Host.Frame();
         Worker g1 = Find<Securityguard>("Securityguard1");
         Assert.Equal(a.Road[2].transform.position, g1.transform.position);
@@ -94,9 +50,9 @@ public class BuildingTests
         Assert.True(Shown(empty.m_BuildIcon));
 
         Tap(empty);
-        Run(() => !empty.isDead());
+        TestScene.RunUntil(() => !empty.isDead());
         Assert.Equal(1, empty.Level);
-        Assert.Equal(1, Frame(empty));
+        Assert.Equal(1, TestScene.Frame(empty));
         Assert.Same(empty.GetComponent<HomeObject>(), Find<Securityguard>("Securityguard2").Home);
         Assert.Equal(2, Res.GetHumanResourceCount(HumanResourceType.Securityguard));
         Assert.False(Shown(empty.m_BuildIcon));
@@ -113,9 +69,9 @@ public class BuildingTests
     [Fact]
     public void TheDemostandCountsTheTntItsGuyCollects()
     {
-        TestScene.A01 a = Level();
+        TestScene.A01 a = TestScene.StartA01();
         Demostand stand = DemoStand(a);
-        Obstacle pile = Put<Obstacle>(Side(a, 4, 50), "tntPile");
+        Obstacle pile = Put<Obstacle>(a.Side(4, 50), "tntPile");
         Host.Frame();
         Assert.Same(stand, GameWorld.Instance.Demostand);
         Demoguy guy = Find<Demoguy>("DemoGuy1");
@@ -124,7 +80,7 @@ public class BuildingTests
         Tap(pile);
         Assert.Same(pile, guy.TargetObj);
         Assert.Equal(3, stand.IsComming);
-        Run(() => !pile.isDead());
+        TestScene.RunUntil(() => !pile.isDead());
         Assert.Equal("3", stand.GetComponentInChildren<TextMesh>().text);
         Assert.Equal(0, stand.IsComming);
         Assert.Empty(Host.Errors);
@@ -134,12 +90,12 @@ public class BuildingTests
     [Fact]
     public void TheDemostandRefusesTntOverFiveAndWithdrawalsOverWhatItHolds()
     {
-        TestScene.A01 a = Level();
+        TestScene.A01 a = TestScene.StartA01();
         Demostand stand = DemoStand(a);
-        Obstacle pileA = Put<Obstacle>(Side(a, 4, 50), "tntPile");
-        Obstacle pileB = Put<Obstacle>(Side(a, 4, -50), "tntPile");
-        Obstacle pit = Put<Obstacle>(Side(a, 2, -50), "tntPit");
-        Obstacle pit2 = Put<Obstacle>(Side(a, 5, 50), "tntPit");
+        Obstacle pileA = Put<Obstacle>(a.Side(4, 50), "tntPile");
+        Obstacle pileB = Put<Obstacle>(a.Side(4, -50), "tntPile");
+        Obstacle pit = Put<Obstacle>(a.Side(2, -50), "tntPit");
+        Obstacle pit2 = Put<Obstacle>(a.Side(5, 50), "tntPit");
         Host.Frame();
         TextMesh counter = stand.GetComponentInChildren<TextMesh>();
 
@@ -148,7 +104,7 @@ public class BuildingTests
         Assert.Equal(IngameSubtitles.SubtitleType.MaxTNT, IngameMenu.Instance.CurrentSubtitle);
         Assert.False(pileB.Chained);
         Assert.Equal(3, stand.IsComming);
-        Run(() => !pileA.isDead());
+        TestScene.RunUntil(() => !pileA.isDead());
         Assert.Equal("3", counter.text);
 
         Tap(pit);
@@ -159,7 +115,7 @@ public class BuildingTests
         Tap(pileB);
         Assert.True(pileB.Chained);
         Assert.Equal(3, stand.IsComming);
-        Run(() => !pileB.isDead());
+        TestScene.RunUntil(() => !pileB.isDead());
         Assert.Equal("4", counter.text);
         Assert.True(pit2.isDead());
         Assert.Empty(Host.Errors);
@@ -169,10 +125,10 @@ public class BuildingTests
     [Fact]
     public void APierIsBuiltThenUpgradedToThePierLevel()
     {
-        TestScene.A01 a = Level();
+        TestScene.A01 a = TestScene.StartA01();
         Singleton<LevelManager>.Instance.CurrentLevel.PierLev = 2;
         Res.ChangeResource(ResourceType.Wood, 10);
-        Pier pier = Put<Pier>(Side(a, 2, 50), "pier");
+        Pier pier = Put<Pier>(a.Side(2, 50), "pier");
         pier.m_BuildIcon = Icon();
         pier.m_UpgradeIcon = Icon();
         Boat[] boats = { new GameObject("Boat0").AddComponent<Boat>(), new GameObject("Boat1").AddComponent<Boat>() };
@@ -182,8 +138,8 @@ public class BuildingTests
         Assert.False(pier.isRunThrough());
 
         Tap(pier);
-        Run(() => pier.Level == 1);
-        Assert.Equal(1, Frame(pier));
+        TestScene.RunUntil(() => pier.Level == 1);
+        Assert.Equal(1, TestScene.Frame(pier));
         Assert.True(pier.isRunThrough());
         Assert.True(boats[0].isSpawned());
         Assert.False(boats[1].isSpawned());
@@ -196,8 +152,8 @@ public class BuildingTests
 
         Profile.TrophyUpgradesCount = 99;
         Tap(pier);
-        Run(() => pier.Level == 2);
-        Assert.Equal(2, Frame(pier));
+        TestScene.RunUntil(() => pier.Level == 2);
+        Assert.Equal(2, TestScene.Frame(pier));
         Assert.False(pier.isDead());
         Assert.True(boats[1].isSpawned());
         Assert.False(Shown(pier.m_UpgradeIcon));
@@ -213,20 +169,20 @@ public class BuildingTests
     [Fact]
     public void AStandProducesItsResourceAgainAfterEachCollection()
     {
-        TestScene.A01 a = Level();
+        TestScene.A01 a = TestScene.StartA01();
         Res.ChangeResource(ResourceType.Rock, 1);
-        Obstacle res = Put<Obstacle>(Side(a, 4, 50), "woodResStandOne", 1);
-        Stand stand = Put<Stand>(Side(a, 2, 50), "woodStand", 0, "respawntime", "2");
+        Obstacle res = Put<Obstacle>(a.Side(4, 50), "woodResStandOne", 1);
+        Stand stand = Put<Stand>(a.Side(2, 50), "woodStand", 0, "respawntime", "2");
         stand.m_GeneratedResource = res.gameObject;
         Host.Frame();
         Assert.False(res.gameObject.activeSelf);
 
         Tap(stand);
-        Run(() => !stand.isDead());
+        TestScene.RunUntil(() => !stand.isDead());
         Assert.Equal(new[] { 0, 8 }, new[] { Res.GetResource(ResourceType.Rock), Res.GetResource(ResourceType.Cash) });
         Host.Advance(1.9f);
         Assert.False(res.gameObject.activeSelf);
-        Run(() => res.gameObject.activeSelf);
+        TestScene.RunUntil(() => res.gameObject.activeSelf);
         Assert.True(res.isDead());
         Assert.NotNull(stand.GetComponent<iTween>());
         Host.Advance(2.1f);
@@ -234,7 +190,7 @@ public class BuildingTests
         Assert.Equal(Color.white, stand.renderer.material.color);
 
         Tap(res);
-        Run(() => !res.isDead());
+        TestScene.RunUntil(() => !res.isDead());
         Assert.Equal(6, Res.GetResource(ResourceType.Wood));
         Host.Advance(1.9f);
         Assert.False(res.isDead());
@@ -248,37 +204,10 @@ public class BuildingTests
     [Fact]
     public void AStandSwitchIsBuiltByAChoiceAndSwitchedByAnother()
     {
-        TestScene.A01 a = Level();
-        ChoiceMenu.ChoiceSet set = new ChoiceMenu.ChoiceSet();
-        set.Name = "switchStand";
-        set.Icons = Enumerable.Range(0, 4).Select(i => Host.MakeSprite("switch" + i, new Vector2(16, 16))).ToArray();
-        a.Menu.m_ChoiceSets = a.Menu.m_ChoiceSets.Concat(new[] { set }).ToArray();
-        Field resField = Side(a, 4, 50);
-        StandSwitch stand = Put<StandSwitch>(Side(a, 2, 50), "switchStand", 0, "switchtypes", "wood rock", "respawntime", "2");
-        stand.m_GeneratedResource = new GameObject("placeholder");
-        stand.m_GeneratedResource.transform.position = resField.transform.position;
-        GameObject[] res = new GameObject[4];
-        for (int i = 0; i < 4; i++)
-        {
-            res[i] = Prefab<Obstacle>("res" + i);
-            res[i].AddComponent<FrameAssist>().Frame = 1;
-        }
-        stand.m_ToolResPrefab = res[0];
-        stand.m_SeedResPrefab = res[1];
-        stand.m_WoodResPrefab = res[2];
-        stand.m_RockResPrefab = res[3];
-        GameObject[] parts = new GameObject[4];
-        for (int i = 0; i < 4; i++)
-        {
-            parts[i] = TestScene.Sprite("part" + i, stand.transform.position, 10, 10);
-            parts[i].AddComponent<FrameAssist>();
-            parts[i].transform.parent = stand.transform;
-            parts[i].SetActive(i == 3);
-        }
-        stand.m_SwitchWheelA = parts[0];
-        stand.m_SwitchWheelB = parts[1];
-        stand.m_SwitchWheelAnim = parts[2];
-        stand.m_SwitchIcon = parts[3];
+        TestScene.A01 a = TestScene.StartA01();
+        Vector3 resAt = a.Side(4, 50).transform.position;
+        StandSwitch stand = a.SwitchStand(a.Side(2, 50).transform.position + new Vector3(0, 2, 0), resAt, 0, "switchtypes", "wood rock", "respawntime", "2");
+        GameObject[] parts = { stand.m_SwitchWheelA, stand.m_SwitchWheelB, stand.m_SwitchWheelAnim, stand.m_SwitchIcon };
         Host.Frame();
         Assert.True(parts[0].activeSelf);
 
@@ -286,12 +215,12 @@ public class BuildingTests
         Host.Advance(0.2f);
         Host.Click(a.Menu.Buttons[1].transform.position);
         Assert.Equal(4, Res.GetResource(ResourceType.Wood));
-        Run(() => stand.Level == 1);
+        TestScene.RunUntil(() => stand.Level == 1);
         Assert.Equal(1, GameWorld.Instance.TrophySwitchesBuilt);
         Assert.False(parts[0].activeSelf);
         Assert.True(parts[1].activeSelf);
         Obstacle rock = null;
-        Run(() => (rock = UnityEngine.Object.FindObjectsOfType<Obstacle>().FirstOrDefault(o => o.name == "res3(Clone)")) != null);
+        TestScene.RunUntil(() => (rock = UnityEngine.Object.FindObjectsOfType<Obstacle>().FirstOrDefault(o => o.name == "res3(Clone)")) != null);
         Assert.True(rock.isDead());
 
         Profile.TrophySwitcherCount = 9;
@@ -307,7 +236,7 @@ public class BuildingTests
         Assert.True(parts[1].activeSelf);
 
         Host.Click(rock.transform.position);
-        Run(() => !rock.gameObject.activeSelf);
+        TestScene.RunUntil(() => !rock.gameObject.activeSelf);
         Assert.Equal(1, Res.GetResource(ResourceType.Rock));
         GameObject wood = GameObject.Find("res2(Clone)");
         Assert.True(wood.GetComponent<Obstacle>().isDead());
@@ -318,23 +247,23 @@ public class BuildingTests
     [Fact]
     public void TheVanIsUpgradedAndSpawnsTheNextHead()
     {
-        TestScene.A01 a = Level();
+        TestScene.A01 a = TestScene.StartA01();
         Worker w1 = Find<Worker>("worker1");
         Assert.Equal("workerA", w1.GetComponent<SpriteRenderer>().sprite.name);
         Assert.Equal(1, Res.GetHumanResourceCount(HumanResourceType.Worker));
         Assert.Equal("van2", a.Van.ObjectLevelObject.BalanceID);
-        Assert.Equal(0, Frame(a.Van));
+        Assert.Equal(0, TestScene.Frame(a.Van));
 
         Tap(a.Van);
-        Run(() => !a.Van.isDead());
+        TestScene.RunUntil(() => !a.Van.isDead());
         Worker w2 = Find<Worker>("worker2");
         Assert.Equal("workerB", w2.GetComponent<SpriteRenderer>().sprite.name);
         Assert.Equal(2, Res.GetHumanResourceCount(HumanResourceType.Worker));
-        Assert.Equal(1, Frame(a.Van));
+        Assert.Equal(1, TestScene.Frame(a.Van));
         Assert.Equal(5, Res.GetResource(ResourceType.Cash));
         Assert.Contains("trophyRealVan1", Profile.Trophies);
 
-        Run(() => w1.IsAtHome && w2.IsAtHome);
+        TestScene.RunUntil(() => w1.IsAtHome && w2.IsAtHome);
         GameWorld.Instance.ModifyTime(-1000);
         Host.Frame();
         Assert.Equal(1, new[] { w1, w2 }.Count(w => !w.IsAtHome && Shown(w.gameObject)));
@@ -353,8 +282,7 @@ public class BuildingTests
         Host.Click(new Vector3(600, 600, 0));
         Assert.False(Tutorial.Instance.Shown);
         Host.Advance(8f);
-        Assert.Equal(new[] { 2, 4, 5, 3 }, new[] { Res.GetResource(ResourceType.Tool), Res.GetResource(ResourceType.Seed),
-            Res.GetResource(ResourceType.Wood), Res.GetResource(ResourceType.Rock) });
+        Assert.Equal(new[] { 2, 4, 5, 3 }, TestScene.Counts().Take(4));
         Assert.Empty(Host.Errors);
     }
 
@@ -362,13 +290,13 @@ public class BuildingTests
     [Fact]
     public void ATraderIsBuiltThenTradesByItsTradeio()
     {
-        TestScene.A01 a = Level();
+        TestScene.A01 a = TestScene.StartA01();
         Res.ChangeResource(ResourceType.Wood, 7);
-        Trader trader = Put<Trader>(Side(a, 2, 50), "trader", 0, "tradeio", "wood -5 cash 10 time 30", "tradetime", "1");
+        Trader trader = Put<Trader>(a.Side(2, 50), "trader", 0, "tradeio", "wood -5 cash 10 time 30", "tradetime", "1");
         trader.m_BuildIcon = Icon();
         Host.Frame();
         Tap(trader);
-        Run(() => trader.ObjectLevelObject.BalanceID == "traderTrader");
+        TestScene.RunUntil(() => trader.ObjectLevelObject.BalanceID == "traderTrader");
         Assert.Equal(new[] { 1, 5 }, new[] { Res.GetResource(ResourceType.Tool), Res.GetResource(ResourceType.Wood) });
         Assert.False(Shown(trader.m_BuildIcon));
         Assert.True(trader.isDead());
@@ -377,9 +305,9 @@ public class BuildingTests
         Tap(trader);
         Assert.Equal(0, Res.GetResource(ResourceType.Wood));
         Worker w = Find<Worker>("worker1");
-        Run(() => w.WorkInProgress);
+        TestScene.RunUntil(() => w.WorkInProgress);
         float start = Time.time;
-        Run(() => Profile.TrophyTrader == 1);
+        TestScene.RunUntil(() => Profile.TrophyTrader == 1);
         Assert.InRange(Time.time - start, 0.95f, 1.05f);
         Assert.Equal(20, Res.GetResource(ResourceType.Cash));
         Assert.InRange(GameWorld.Instance.TimeLeft - time, 25, 30);
@@ -389,7 +317,7 @@ public class BuildingTests
         trader.DamageMe();
         Assert.Equal("trader", trader.ObjectLevelObject.BalanceID);
         Assert.True(Shown(trader.m_BuildIcon));
-        Assert.Equal(0, Frame(trader));
+        Assert.Equal(0, TestScene.Frame(trader));
         Assert.False(trader.IsDamageable());
         Assert.Empty(Host.Errors);
     }
@@ -398,8 +326,8 @@ public class BuildingTests
     [Fact]
     public void UnderHalfPriceATradeCostsHalf()
     {
-        TestScene.A01 a = Level();
-        Trader trader = Put<Trader>(Side(a, 2, 50), "trader", 1, "tradeio", "wood -5 cash 10");
+        TestScene.A01 a = TestScene.StartA01();
+        Trader trader = Put<Trader>(a.Side(2, 50), "trader", 1, "tradeio", "wood -5 cash 10");
         Profile.TrophyTrader = 9;
         Host.Frame();
         BonusMenu.HalfPrice = true;
@@ -407,7 +335,7 @@ public class BuildingTests
         {
             Tap(trader);
             Assert.Equal(2, Res.GetResource(ResourceType.Wood));
-            Run(() => Profile.TrophyTrader == 10);
+            TestScene.RunUntil(() => Profile.TrophyTrader == 10);
         }
         finally
         {
@@ -422,19 +350,19 @@ public class BuildingTests
     [Fact]
     public void ABuiltStorageTakesTheGainsWorkersCarry()
     {
-        TestScene.A01 a = Level();
-        Obstacle pile = Put<Obstacle>(Side(a, 2, 50), "woodRes");
+        TestScene.A01 a = TestScene.StartA01();
+        Obstacle pile = Put<Obstacle>(a.Side(2, 50), "woodRes");
         Host.Frame();
         Worker w = Find<Worker>("worker1");
         Tap(a.Storage);
-        Run(() => !a.Storage.isDead());
+        TestScene.RunUntil(() => !a.Storage.isDead());
         Assert.Equal(3, Res.GetResource(ResourceType.Wood));
 
         Tap(pile);
-        Run(() => !pile.isDead());
+        TestScene.RunUntil(() => !pile.isDead());
         Assert.True(w.isCarrying());
         Assert.Equal(3, Res.GetResource(ResourceType.Wood));
-        Run(() => !w.isCarrying());
+        TestScene.RunUntil(() => !w.isCarrying());
         Assert.Equal(a.Road[5], w.ParentField);
         Assert.Equal(5, Res.GetResource(ResourceType.Wood));
         Assert.Empty(Host.Errors);
@@ -444,30 +372,25 @@ public class BuildingTests
     [Fact]
     public void ABuiltPumpRefillsTheWaterguyThatComes()
     {
-        TestScene.A01 a = Level();
-        Pump pump = Put<Pump>(Side(a, 2, 50), "pump", 0, "spawntime", "1");
+        TestScene.A01 a = TestScene.StartA01();
+        Pump pump = Put<Pump>(a.Side(2, 50), "pump", 0, "spawntime", "1");
         pump.gameObject.AddComponent<WaterSpawner>();
         pump.m_BuildIcon = Icon();
-        Obstacle puddle = Put<Obstacle>(Side(a, 4, 50), "WaterAPlantWater");
-        GameObject prefab = Prefab<Waterguy>("waterguy");
-        prefab.GetComponent<Waterguy>().m_WaterCapacity = 1;
-        Waterguy wg = (UnityEngine.Object.Instantiate(prefab, a.Road[1].transform.position, Quaternion.identity) as GameObject).GetComponent<Waterguy>();
-        wg.setHome(a.Van.GetComponent<HomeObject>());
-        wg.ParentField = a.Road[1];
-        Res.AddHumanResource(HumanResourceType.Waterguy, wg);
+        Obstacle puddle = Put<Obstacle>(a.Side(4, 50), "WaterAPlantWater");
+        Waterguy wg = a.AddWaterguy(1);
         Host.Frame();
 
         Tap(pump);
         Tap(puddle);
-        Run(() => !pump.isDead() && !puddle.isDead());
+        TestScene.RunUntil(() => !pump.isDead() && !puddle.isDead());
         Assert.False(Shown(pump.m_BuildIcon));
-        Run(() => wg.WorkInProgress);
+        TestScene.RunUntil(() => wg.WorkInProgress);
         Assert.Equal(pump.ParentField, wg.ParentField);
         Assert.True(pump.Reserved);
-        Run(() => !pump.Reserved);
+        TestScene.RunUntil(() => !pump.Reserved);
         Assert.Equal(1, wg.GetWater());
         Assert.False(wg.Busy);
-        Run(() => wg.IsAtHome);
+        TestScene.RunUntil(() => wg.IsAtHome);
         Assert.Empty(Host.Errors);
     }
 
@@ -475,18 +398,18 @@ public class BuildingTests
     [Fact]
     public void ALeverOpensItsGates()
     {
-        TestScene.A01 a = Level();
-        Field g = Side(a, 2, 50), beyond = TestScene.Field("Beyond", 100, 100);
+        TestScene.A01 a = TestScene.StartA01();
+        Field g = a.Side(2, 50), beyond = TestScene.Field("Beyond", 100, 100);
         TestScene.Link(g, beyond);
         ExploraModeGate gate1 = TestScene.Obj<ExploraModeGate>("Gate1", g.transform.position, "gate");
-        ExploraModeGate gate2 = TestScene.Obj<ExploraModeGate>("Gate2", Side(a, 2, -50).transform.position, "gate");
-        Switch lever = Put<Switch>(Side(a, 4, 50), "lever", 0, "gateobj", "Gate1 Gate2");
+        ExploraModeGate gate2 = TestScene.Obj<ExploraModeGate>("Gate2", a.Side(2, -50).transform.position, "gate");
+        Switch lever = Put<Switch>(a.Side(4, 50), "lever", 0, "gateobj", "Gate1 Gate2");
         Host.Frame();
         Assert.True(gate1.isDead());
         Assert.False(beyond.IsReachable);
 
         Tap(lever);
-        Run(() => !lever.isDead());
+        TestScene.RunUntil(() => !lever.isDead());
         Assert.True(Singleton<AudioManager>.Instance.IsPlayingFX("g_special_lever"));
         Assert.True(Singleton<AudioManager>.Instance.IsPlayingFX("g_special_gate_open"));
         Assert.False(gate1.isDead());
@@ -500,18 +423,18 @@ public class BuildingTests
     [Fact]
     public void InThiefModeTheLeverLeavesTheGateShut()
     {
-        TestScene.A01 a = Level("ThiefMode");
+        TestScene.A01 a = TestScene.StartA01("ThiefMode");
         Assert.False(a.Van.gameObject.activeSelf);
         Worker w = GameWorld.Instance.ThiefModeWorker;
         Assert.Same(Find<Worker>("worker1"), w);
         Assert.False(w.IsAtHome);
         Assert.Null(w.Home);
-        ExploraModeGate gate = TestScene.Obj<ExploraModeGate>("Gate1", Side(a, 2, 50).transform.position, "gate");
-        Switch lever = Put<Switch>(Side(a, 4, 50), "lever", 0, "gateobj", "Gate1");
+        ExploraModeGate gate = TestScene.Obj<ExploraModeGate>("Gate1", a.Side(2, 50).transform.position, "gate");
+        Switch lever = Put<Switch>(a.Side(4, 50), "lever", 0, "gateobj", "Gate1");
         Host.Frame();
 
         Tap(lever);
-        Run(() => !lever.isDead());
+        TestScene.RunUntil(() => !lever.isDead());
         Assert.True(Singleton<AudioManager>.Instance.IsPlayingFX("g_special_lever"));
         Assert.False(Singleton<AudioManager>.Instance.IsPlayingFX("g_special_gate_open"));
         Assert.True(gate.isDead());

@@ -10,8 +10,7 @@ public class ChoiceMenuTests
     [Fact]
     public void AClickShowsTheButtonsRoundThePlantAndAChoiceBuildsIt()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
+        TestScene.A01 a = TestScene.StartA01();
         ChoiceMenuBtn[] b = a.Menu.Buttons;
 
         Host.Click(a.Plant.transform.position);
@@ -28,7 +27,7 @@ public class ChoiceMenuTests
         Assert.False(b.Any(x => Shown(x) || x.collider2D.enabled));
         Worker w = Object.FindObjectOfType<Worker>();
         Assert.Same(a.Plant, w.TargetObj);
-        ActionFlowTests.RunUntil(() => a.Plant.GrownLevel == 2);
+        TestScene.RunUntil(() => a.Plant.GrownLevel == 2);
         Assert.Empty(Host.Errors);
     }
 
@@ -36,8 +35,7 @@ public class ChoiceMenuTests
     [Fact]
     public void AClickElsewhereHidesTheMenu()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
+        TestScene.A01 a = TestScene.StartA01();
         Host.Click(a.Plant.transform.position);
         Host.Advance(0.2f);
         Host.Click(a.Plant.transform.position);
@@ -57,8 +55,7 @@ public class ChoiceMenuTests
     [Fact]
     public void AnInactiveMenuTurnsActiveWhenTheGainsMakeItAffordable()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
+        TestScene.A01 a = TestScene.StartA01();
         Obstacle pile = TestScene.Obj<Obstacle>("SeedPile", new Vector3(150, 52, 0), "seedResStandOne");
         Host.Frame();
         ResourceManager.Instance.ChangeResource(ResourceType.Seed, 0);
@@ -71,13 +68,13 @@ public class ChoiceMenuTests
         Assert.True(Shown(a.Menu.Buttons[0]));
         Assert.False(a.Menu.Buttons[0].Clickable || a.Menu.Buttons[1].Clickable);
 
-        ActionFlowTests.RunUntil(() => !pile.isDead());
+        TestScene.RunUntil(() => !pile.isDead());
         Assert.Equal(1, ResourceManager.Instance.GetResource(ResourceType.Seed));
         Assert.True(a.Menu.Buttons[0].Clickable && a.Menu.Buttons[1].Clickable);
         Host.Advance(0.2f);
         Host.Click(a.Menu.Buttons[1].transform.position);
         Assert.Equal(0, ResourceManager.Instance.GetResource(ResourceType.Seed));
-        ActionFlowTests.RunUntil(() => a.Plant.GrownLevel == 2);
+        TestScene.RunUntil(() => a.Plant.GrownLevel == 2);
         Assert.Empty(Host.Errors);
     }
 
@@ -85,29 +82,9 @@ public class ChoiceMenuTests
     [Fact]
     public void AnInactiveSwitchMenuTurnsActiveWithTheCurrentChoiceDisabled()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
+        TestScene.A01 a = TestScene.StartA01();
         TestScene.Link(a.Road[5], TestScene.Field("Far", 300, 0));
-        ChoiceMenu.ChoiceSet set = new ChoiceMenu.ChoiceSet();
-        set.Name = "switchStand";
-        set.Icons = a.Menu.m_ChoiceSets[0].Icons;
-        a.Menu.m_ChoiceSets = a.Menu.m_ChoiceSets.Concat(new[] { set }).ToArray();
-        StandSwitch sw = TestScene.Obj<StandSwitch>("Switch", new Vector3(300, 2, 0), "switchStand", 1, "switchtypes", "tool seed wood", "switchstandinittype", "2");
-        sw.m_GeneratedResource = new GameObject("Placeholder");
-        sw.m_GeneratedResource.transform.position = new Vector3(300, 10, 0);
-        GameObject[] res = new GameObject[4], parts = new GameObject[4];
-        for (int i = 0; i < 4; i++)
-        {
-            res[i] = Host.MakePrefab(TestScene.Sprite("Res" + i, Vector3.zero, 10, 10));
-            res[i].AddComponent<FrameAssist>().Frame = 1;
-            res[i].AddComponent<Obstacle>();
-            parts[i] = TestScene.Sprite("Part" + i, sw.transform.position, 10, 10);
-            parts[i].AddComponent<FrameAssist>();
-            parts[i].transform.parent = sw.transform;
-            parts[i].SetActive(i == 3);
-        }
-        sw.m_ToolResPrefab = res[0]; sw.m_SeedResPrefab = res[1]; sw.m_WoodResPrefab = res[2]; sw.m_RockResPrefab = res[3];
-        sw.m_SwitchWheelA = parts[0]; sw.m_SwitchWheelB = parts[1]; sw.m_SwitchWheelAnim = parts[2]; sw.m_SwitchIcon = parts[3];
+        StandSwitch sw = a.SwitchStand(new Vector3(300, 2, 0), new Vector3(300, 10, 0), 1, "switchtypes", "tool seed wood", "switchstandinittype", "2");
         Host.Frame();
         Assert.Equal(1, sw.SwitchCurResId);
         ChoiceMenuBtn[] b = a.Menu.Buttons;
@@ -119,7 +96,7 @@ public class ChoiceMenuTests
         Assert.True(Shown(b[0]) && Shown(b[1]) && Shown(b[2]));
         Assert.False(b[0].Clickable || b[1].Clickable || b[2].Clickable);
 
-        ActionFlowTests.RunUntil(() => !a.Storage.isDead());
+        TestScene.RunUntil(() => !a.Storage.isDead());
         Assert.True(b[0].Clickable && b[2].Clickable);
         Assert.False(b[1].Clickable);
         Host.Advance(0.2f);
@@ -133,8 +110,7 @@ public class ChoiceMenuTests
     [Fact]
     public void ShowWithPositionCheckKeepsTheButtonsInView()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
+        TestScene.A01 a = TestScene.StartA01();
         Camera.main.orthographicSize = 56.25f;
         a.Menu.ShowWithPositionCheck(a.Plant, true, 2, 0, "PotAPlant");
         Host.Advance(0.2f);

@@ -21,6 +21,16 @@ public class EffectTests
         return c;
     }
 
+    // The tutorial arrow with its light child.
+    static TutorialArrow Arrow(out GameObject light)
+    {
+        GameObject go = TestScene.Sprite("TutorialArrow", Vector3.zero, 20, 40);
+        GameObject l = TestScene.Sprite("ArrowLight", Vector3.zero, 20, 20);
+        l.transform.parent = go.transform;
+        light = l;
+        return Wake<TutorialArrow>(go, t => t.m_ArrowLightTransform = l.transform);
+    }
+
     static float A(GameObject go) { return go.renderer.material.color.a; }
 
     static void Near(float x, float y, Vector3 p, float tol = 0.05f)
@@ -62,8 +72,7 @@ public class EffectTests
     {
         foreach (bool on in new[] { false, true })
         {
-            TestScene.Begin("a01");
-            TestScene.A01 level = TestScene.BuildA01();
+            TestScene.A01 level = TestScene.StartA01();
             Singleton<SaveManager>.Instance.ToggleProgressBars(on);
             level.Storage.m_ProgressBarPrefab = BarPrefab();
             Host.Click(level.Storage.transform.position);
@@ -88,10 +97,8 @@ public class EffectTests
     public void TutorialArrowLoopsInRealTimeUntilHidden()
     {
         TestScene.Begin("a01");
-        GameObject go = TestScene.Sprite("TutorialArrow", Vector3.zero, 20, 40);
-        GameObject light = TestScene.Sprite("ArrowLight", Vector3.zero, 20, 20);
-        light.transform.parent = go.transform;
-        TutorialArrow arrow = Wake<TutorialArrow>(go, t => t.m_ArrowLightTransform = light.transform);
+        TutorialArrow arrow = Arrow(out GameObject light);
+        GameObject go = arrow.gameObject;
         Assert.Equal(0f, A(go));
         Time.timeScale = 0f;
         arrow.show(new Vector3(100, 100, 0), "S", null);
@@ -134,10 +141,8 @@ public class EffectTests
     public void TutorialArrowTargetAndStartFollowSubTypeAndAngle()
     {
         TestScene.Begin("a01");
-        GameObject go = TestScene.Sprite("TutorialArrow", Vector3.zero);
-        GameObject light = TestScene.Sprite("ArrowLight", Vector3.zero);
-        light.transform.parent = go.transform;
-        TutorialArrow arrow = Wake<TutorialArrow>(go, t => t.m_ArrowLightTransform = light.transform);
+        TutorialArrow arrow = Arrow(out _);
+        GameObject go = arrow.gameObject;
         string[] dirs = { "E", "450", "-90", "N", "S", "S" }, subs = { null, null, null, "PotPlant", "Van2", "Pier" };
         float[][] at = { new[] { 60f, 100, 100, 100 }, new[] { 60f, 100, 100, 100 }, new[] { 140f, 100, 100, 100 },
             new[] { 110f, 70, 110, 110 }, new[] { 110f, 160, 110, 120 }, new[] { 120f, 160, 120, 120 } };

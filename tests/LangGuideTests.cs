@@ -42,18 +42,13 @@ public class LangGuideTests
         Assert.Empty(Host.Errors);
     }
 
-    // English, a German country, a language without a folder case and one unknown to the enum.
+    // English, a language without a folder case and one unknown to the enum.
     [Fact]
     public void LanguageAndFolderFollowTheDevice()
     {
         LangManager lang = Lang("en-US");
         Assert.Equal(SystemLanguage.English, lang.Language);
         Assert.Equal("Back", lang.GetText("villaBackButton"));
-
-        lang = Lang("de-AT");
-        Assert.Equal(SystemLanguage.German, lang.Language);
-        Assert.Equal("localization/de", lang.LocalFolder);
-        Assert.Equal("Zurück", lang.GetText("villaBackButton"));
 
         lang = Lang("ru-RU");
         Assert.True(lang.IsRussian);

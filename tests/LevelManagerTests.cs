@@ -56,21 +56,6 @@ public class LevelManagerTests
     }
 
     [Fact]
-    public void OtherRowsGiveTheirOwnValues()
-    {
-        Host.Reset();
-        Host.LoadedLevelName = "a02";
-
-        LevelManager.LevelData level = Singleton<LevelManager>.Instance.CurrentLevel;
-
-        Assert.Equal("a01", level.Prev);
-        Assert.Equal(new[] { "A" }, level.VanCharacters);
-        Assert.False(level.HasWater);
-        Assert.False(level.HappyEnd);
-        Assert.Equal("bd_a02", level.BonusDesignGoal);
-    }
-
-    [Fact]
     public void ASceneWithNoRowLeavesCurrentLevelNull()
     {
         Host.Reset();

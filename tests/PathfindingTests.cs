@@ -23,24 +23,12 @@ public class PathfindingTests
         return string.Join(" ", names);
     }
 
-    static Field[] Line(params string[] names)
-    {
-        Field[] fields = new Field[names.Length];
-        for (int i = 0; i < names.Length; i++)
-        {
-            fields[i] = TestScene.Field(names[i], i * 50, 0);
-            if (i > 0)
-                TestScene.Link(fields[i - 1], fields[i]);
-        }
-        return fields;
-    }
-
     // J7: the path goes around a field a dead obstacle blocks and straight on once it is alive; Head is the destination
     [Fact]
     public void FindPathGoesAroundABlockedField()
     {
         TestScene.Begin("a01");
-        Field[] row = Line("S", "M", "D");
+        Field[] row = TestScene.Line("S", "M", "D");
         Field u0 = TestScene.Field("U0", 0, 50), u1 = TestScene.Field("U1", 50, 50), u2 = TestScene.Field("U2", 100, 50);
         TestScene.Link(row[0], u0);
         TestScene.Link(u0, u1);
@@ -63,7 +51,7 @@ public class PathfindingTests
     public void FindPathGivesNullWhenWalledOff()
     {
         TestScene.Begin("a01");
-        Field[] row = Line("S", "W", "D", "E");
+        Field[] row = TestScene.Line("S", "W", "D", "E");
         Field apart = TestScene.Field("Apart", 0, 300);
         TestScene.Obj<Obstacle>("Wall", new Vector3(50, 0, 0), "woodRes");
         TestScene.Obj<Obstacle>("Pile", new Vector3(100, 0, 0), "woodRes");
@@ -102,7 +90,7 @@ public class PathfindingTests
     public void RestrictedFieldsOpenOnlyForTheirObject()
     {
         TestScene.Begin("a01");
-        Field[] row = Line("S", "R", "D");
+        Field[] row = TestScene.Line("S", "R", "D");
         Field other = TestScene.Field("Other", 0, 200);
         Obstacle gate = TestScene.Obj<Obstacle>("Gate", new Vector3(0, 200, 0), "heavyGate", 1);
         row[1].m_RestrictFor = gate;
@@ -122,7 +110,7 @@ public class PathfindingTests
     public void PierCrossingBlocksUntilTheBoatComes()
     {
         TestScene.Begin("a01");
-        Field[] row = Line("Back", "Dock", "Landing", "Shore");
+        Field[] row = TestScene.Line("Back", "Dock", "Landing", "Shore");
         Boat boat = new GameObject("Boat").AddComponent<Boat>();
         boat.m_Dock = row[1];
         boat.m_Landing = row[2];

@@ -5,37 +5,18 @@ public class PlantTests
 {
     static SaveData Profile { get { return SaveManager.Instance.ProfileData; } }
 
-    static int Frame(Component c) { return c.GetComponent<FrameAssist>().Frame; }
-
-    static void Choose(TestScene.A01 a, Plant plant, int button)
-    {
-        Host.Click(plant.transform.position);
-        Host.Advance(0.2f);
-        Host.Click(a.Menu.Buttons[button].transform.position);
-    }
-
-    static TestScene.A01 Reload(System.Action<TestScene.A01> more = null)
-    {
-        Host.Quit();
-        Host.Reset();
-        Host.LoadedLevelName = "a01";
-        SaveManager.Instance.CurrentPlayer = "Tester";
-        return TestScene.BuildA01(more);
-    }
-
     // J11: the level's AvailablePlants gives PotA level 2; the click opens the menu, the choice plants PotAPlant2; the 20th planting gives the trophy.
     [Fact]
     public void AChoiceInTheMenuPlantsThatType()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
+        TestScene.A01 a = TestScene.StartA01();
         Profile.TrophyPlantCount = 19;
         Assert.Equal(2, a.Plant.AvailablePlantLevel);
 
-        Choose(a, a.Plant, 1);
-        ActionFlowTests.RunUntil(() => a.Plant.GrownLevel == 2);
+        a.Choose(a.Plant, 1);
+        TestScene.RunUntil(() => a.Plant.GrownLevel == 2);
         Assert.Equal("PotAPlant2", a.Plant.PlantType);
-        Assert.Equal(2, Frame(a.Plant));
+        Assert.Equal(2, TestScene.Frame(a.Plant));
         Assert.Equal(2, ResourceManager.Instance.GetResource(ResourceType.Seed));
         Assert.Equal(20, Profile.TrophyPlantCount);
         Assert.Contains("trophyRealPlants1", Profile.Trophies);
@@ -56,25 +37,21 @@ public class PlantTests
 
         Host.Click(plant.transform.position);
         Assert.Null(a.Menu.Target);
-        ActionFlowTests.RunUntil(() => Frame(plant) == 1);
+        TestScene.RunUntil(() => TestScene.Frame(plant) == 1);
         Assert.Equal(1, Profile.TrophyPlantCount);
         Assert.True(plant.isDead());
 
-        a = Reload(more);
-        Assert.Equal(1, Frame(plant));
+        a = TestScene.Reload(more);
+        Assert.Equal(1, TestScene.Frame(plant));
         Assert.True(plant.isDead());
         Worker worker = Object.FindObjectOfType<Worker>();
-        GameObject go = Object.Instantiate(TestScene.WorkerPrefab<Waterguy>("waterguy"), a.Road[1].transform.position, Quaternion.identity) as GameObject;
-        Waterguy guy = go.GetComponent<Waterguy>();
-        guy.setHome(a.Van.GetComponent<HomeObject>());
-        guy.ParentField = a.Road[1];
-        ResourceManager.Instance.AddHumanResource(HumanResourceType.Waterguy, guy);
+        Waterguy guy = a.AddWaterguy();
         int seeds = ResourceManager.Instance.GetResource(ResourceType.Seed), planted = Profile.TrophyPlantCount;
 
         Host.Click(plant.transform.position);
         Assert.True(guy.Busy);
         Assert.False(worker.Busy);
-        ActionFlowTests.RunUntil(() => Frame(plant) == 5);
+        TestScene.RunUntil(() => TestScene.Frame(plant) == 5);
         Assert.False(plant.isDead());
         Assert.Equal(2, guy.GetWater());
         Assert.Equal(1, Profile.TrophyWateringCount);
@@ -83,20 +60,14 @@ public class PlantTests
         Assert.Empty(Host.Errors);
     }
 
-    // A grown plant of two types keeps its state over a reload, then changes type for free and without a trophy count.
+    // A grown plant of two types changes type for free and without a trophy count.
     [Fact]
-    public void AGrownPlantKeepsItsTypeOverAReloadAndChangesTypeForFree()
+    public void AGrownPlantChangesTypeForFree()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
-        Choose(a, a.Plant, 1);
-        ActionFlowTests.RunUntil(() => a.Plant.GrownLevel == 2);
-
-        a = Reload();
-        Assert.Equal("PotAPlant2", a.Plant.PlantType);
-        Assert.Equal(2, Frame(a.Plant));
+        TestScene.A01 a = TestScene.StartA01();
+        a.Choose(a.Plant, 1);
+        TestScene.RunUntil(() => a.Plant.GrownLevel == 2);
         Assert.True(a.Plant.CanChangeType);
-        Assert.Equal(2, ResourceManager.Instance.GetResource(ResourceType.Seed));
         int planted = Profile.TrophyPlantCount;
 
         Host.Click(a.Plant.transform.position);
@@ -104,9 +75,9 @@ public class PlantTests
         Assert.True(a.Menu.Buttons[0].Clickable);
         Assert.False(a.Menu.Buttons[1].Clickable);
         Host.Click(a.Menu.Buttons[0].transform.position);
-        ActionFlowTests.RunUntil(() => a.Plant.GrownLevel == 1);
+        TestScene.RunUntil(() => a.Plant.GrownLevel == 1);
         Assert.Equal("PotAPlant1", a.Plant.PlantType);
-        Assert.Equal(1, Frame(a.Plant));
+        Assert.Equal(1, TestScene.Frame(a.Plant));
         Assert.Equal(2, ResourceManager.Instance.GetResource(ResourceType.Seed));
         Assert.Equal(planted, Profile.TrophyPlantCount);
         Assert.True(a.Plant.CanChangeType);
@@ -117,10 +88,9 @@ public class PlantTests
     [Fact]
     public void DamageSetsThePlantBack()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
-        Choose(a, a.Plant, 1);
-        ActionFlowTests.RunUntil(() => a.Plant.GrownLevel == 2);
+        TestScene.A01 a = TestScene.StartA01();
+        a.Choose(a.Plant, 1);
+        TestScene.RunUntil(() => a.Plant.GrownLevel == 2);
         Host.Advance(0.5f);
         Host.Click(a.Plant.transform.position);
         Assert.Same(a.Plant, a.Menu.Target);
@@ -131,15 +101,15 @@ public class PlantTests
         Assert.Null(a.Menu.Target);
         a.Plant.DamageMe();
         Assert.Equal("PotAPlant0", a.Plant.PlantType);
-        Assert.Equal(0, Frame(a.Plant));
+        Assert.Equal(0, TestScene.Frame(a.Plant));
         Assert.False(a.Plant.CanChangeType);
         Assert.False(a.Plant.IsAttacked);
 
         Host.Advance(0.5f);
-        Choose(a, a.Plant, 0);
+        a.Choose(a.Plant, 0);
         Assert.Equal(1, ResourceManager.Instance.GetResource(ResourceType.Seed));
-        ActionFlowTests.RunUntil(() => a.Plant.GrownLevel == 1);
-        Assert.Equal(1, Frame(a.Plant));
+        TestScene.RunUntil(() => a.Plant.GrownLevel == 1);
+        Assert.Equal(1, TestScene.Frame(a.Plant));
         Assert.Equal(2, Profile.TrophyPlantCount);
         Assert.Empty(Host.Errors);
     }

@@ -17,12 +17,6 @@ public class ResourceTests
         return GameObject.Find("Res" + type).GetComponentInChildren<TextMesh>();
     }
 
-    static int[] Counts(ResourceManager rm)
-    {
-        return new[] { rm.GetResource(ResourceType.Tool), rm.GetResource(ResourceType.Seed), rm.GetResource(ResourceType.Wood),
-            rm.GetResource(ResourceType.Rock), rm.GetResource(ResourceType.Cash) };
-    }
-
     static string Indicator(string resource)
     {
         GameObject go = GameObject.Find("resourceIndicator" + resource);
@@ -35,13 +29,13 @@ public class ResourceTests
     {
         TestScene.Begin("a01");
         ResourceManager rm = StartLevel();
-        Assert.Equal(new[] { 2, 3, 5, 0, 10 }, Counts(rm));
+        Assert.Equal(new[] { 2, 3, 5, 0, 10 }, TestScene.Counts());
         Assert.Equal("5", Label(ResourceType.Wood).text);
         Assert.Equal("10", Label(ResourceType.Cash).text);
         new GameObject("IngameMenu").AddComponent<IngameMenu>();
         GameObject pile = TestScene.Sprite("Pile", new Vector3(40, 0, 0));
         rm.AddResources(new[] { 0, 0, 2, 1, 3 }, pile);
-        Assert.Equal(new[] { 2, 3, 7, 1, 13 }, Counts(rm));
+        Assert.Equal(new[] { 2, 3, 7, 1, 13 }, TestScene.Counts());
         Assert.Equal("7", Label(ResourceType.Wood).text);
         Assert.Equal("1", Label(ResourceType.Rock).text);
         Assert.Equal(2, rm.GetHumanGatheredResource(ResourceType.Wood));
@@ -95,14 +89,14 @@ public class ResourceTests
         int[] all = { -2, -3, -5, 0, -4 };
         int[] time = { 0, -30, 0, 0, 0 };
         rm.SubtractAllResources(all, time, false, plant);
-        Assert.Equal(new[] { 0, 0, 0, 0, 6 }, Counts(rm));
+        Assert.Equal(new[] { 0, 0, 0, 0, 6 }, TestScene.Counts());
         Assert.Equal(150f, GameWorld.Instance.TimeLeft, 1);
         Assert.Equal("-5 Wood", Indicator("Wood"));
         Assert.Equal("0", Label(ResourceType.Seed).text);
         Assert.DoesNotContain("trophyRealChalZeroRes3", profile.Trophies);
         Host.Advance(2);
         rm.SubtractAllResources(all, time, true, plant);
-        Assert.Equal(new[] { 2, 3, 5, 0, 10 }, Counts(rm));
+        Assert.Equal(new[] { 2, 3, 5, 0, 10 }, TestScene.Counts());
         Assert.Equal(178f, GameWorld.Instance.TimeLeft, 0);
         Assert.Equal("+5 Wood", Indicator("Wood"));
         rm.AddResources(new[] { 0, 0, 0, 5, 0 });
@@ -123,14 +117,7 @@ public class ResourceTests
         ResourceManager rm = StartLevel();
         new GameObject("IngameMenu").AddComponent<IngameMenu>();
         TestScene.Field("StandField", 0, 0);
-        GameObject stand = TestScene.Sprite("Demostand", Vector3.zero);
-        new GameObject("counter").AddComponent<TextMesh>().transform.parent = stand.transform;
-        stand.AddComponent<FrameAssist>().Frame = 0;
-        DynamicFields fields = stand.AddComponent<DynamicFields>();
-        fields.Keys.Add("balanceid");
-        fields.Values.Add("demoStand");
-        stand.AddComponent<HomeObject>();
-        stand.AddComponent<Demostand>();
+        Demostand stand = TestScene.DemoStand(Vector3.zero, 0);
         Host.Frame();
         GameObject source = TestScene.Sprite("Chest", new Vector3(80, 0, 0));
         float time = GameWorld.Instance.TimeLeft;

@@ -12,23 +12,6 @@ public class SaveTests
 
     static string SavePath(string file) { return Path.Combine(Application.persistentDataPath, "Saves", file); }
 
-    // A new start of the game on the same device.
-    static void Restart(string level)
-    {
-        Host.Reset();
-        Host.LoadedLevelName = level;
-    }
-
-    static void Run(Func<bool> done, float max = 60)
-    {
-        float end = Time.time + max;
-        while (!done())
-        {
-            Assert.True(Time.time < end, "timed out");
-            Host.Frame();
-        }
-    }
-
     static void Tap(Component c) { Host.Click(c.transform.position); }
 
     [Fact]
@@ -43,7 +26,7 @@ public class SaveTests
         Saves.ProfileData.UnlockTrophy("trophyRealVan", 1);
         Saves.SaveProfile();
 
-        Restart("levelMenu");
+        TestScene.Restart("levelMenu");
         SaveData data = Saves.ProfileData;
 
         Assert.True(data.GetLevelData("a01").LevelUnlocked);
@@ -77,7 +60,7 @@ public class SaveTests
             new object[] { audio.MuteMusic, audio.MuteFX, audio.MuteAmbient, audio.VolumeMusic, audio.VolumeFX, audio.VolumeAmbient });
         s.SaveSettings();
 
-        Restart("levelMenu");
+        TestScene.Restart("levelMenu");
         s = Saves;
         Assert.Equal(new object[] { true, true, true, false, true, 0.2f, 0.3f, 0.3f },
             new object[] { s.IsMuteMusic, s.IsMuteFX, s.IsMuteAmbient, s.AreTutorialsOn, s.AreProgressBarsOn, s.MusicVolume, s.FXVolume, s.AmbientVolume });
@@ -148,16 +131,11 @@ public class SaveTests
     [Fact]
     public void ALevelLeftUnfinishedComesBackForTheSamePlayer()
     {
-        TestScene.Begin("a01");
-        TestScene.A01 a = TestScene.BuildA01();
-        Tap(a.Plant);
-        Host.Advance(0.5f);
-        Host.Click(a.Menu.Buttons[1].transform.position);
-        Run(() => a.Plant.GrownLevel == 2);
-        Host.Quit();
+        TestScene.A01 a = TestScene.StartA01();
+        a.Choose(a.Plant, 1);
+        TestScene.RunUntil(() => a.Plant.GrownLevel == 2);
 
-        Restart("a01");
-        a = TestScene.BuildA01();
+        a = TestScene.Reload();
 
         Assert.Equal("PotAPlant2", a.Plant.PlantType);
         Assert.Equal(2, a.Plant.GrownLevel);
@@ -177,20 +155,6 @@ public class SaveTests
         public StandSwitch Switch;
     }
 
-    static Field Side(TestScene.A01 a, int road, float x, float y)
-    {
-        Field f = TestScene.Field("F" + x + "_" + y, x, y);
-        TestScene.Link(a.Road[road], f);
-        return f;
-    }
-
-    static T Beast<T>(string name, Field f) where T : ObstacleCreature
-    {
-        GameObject go = TestScene.Sprite(name, f.transform.position, 20, 20);
-        TestScene.Obj<ObstacleCreatureFake>(name + "Fake", f.transform.position, name.ToLower() + "Fake", 1).transform.parent = go.transform;
-        return go.AddComponent<T>();
-    }
-
     // Level e09 on the a01 layout, its storage built, with a trader, a pier, a guard stand, a wood pile, a scorpion and a snake.
     static E09 BuildE09()
     {
@@ -198,9 +162,9 @@ public class SaveTests
         e.A = TestScene.BuildA01(a =>
         {
             a.Storage.GetComponent<FrameAssist>().Frame = 1;
-            e.Trader = TestScene.Obj<Trader>("Trader", Side(a, 2, 100, 50).transform.position, "trader", 0, "tradeio", "wood -2 cash 5");
+            e.Trader = TestScene.Obj<Trader>("Trader", a.Side(2, 50).transform.position, "trader", 0, "tradeio", "wood -2 cash 5");
             e.Trader.m_BuildIcon = new GameObject("TraderIcon");
-            e.Pier = TestScene.Obj<Pier>("Pier", Side(a, 4, 200, -50).transform.position, "pier");
+            e.Pier = TestScene.Obj<Pier>("Pier", a.Side(4, -50).transform.position, "pier");
             e.Pier.m_BoatBase = new[] { new GameObject("Boat").AddComponent<Boat>() };
             e.Pier.m_BuildIcon = new GameObject("PierIcon");
             e.Pier.m_UpgradeIcon = new GameObject("PierUpIcon");
@@ -208,33 +172,12 @@ public class SaveTests
             e.Stand.gameObject.AddComponent<HomeObject>();
             e.Stand.m_spawnPrefab = TestScene.WorkerPrefab<Securityguard>("guard");
             e.Stand.m_BuildIcon = new GameObject("StandIcon");
-            e.Wood = TestScene.Obj<Obstacle>("WoodPile", Side(a, 1, 50, 50).transform.position, "woodRes");
-            e.Scorpion = Beast<Scorpion>("Scorpion", Side(a, 2, 100, -100));
-            e.Snake = Beast<Snake>("Snake", Side(a, 4, 200, 50));
+            e.Wood = TestScene.Obj<Obstacle>("WoodPile", a.Side(1, 50).transform.position, "woodRes");
+            e.Scorpion = TestScene.Creature<Scorpion>("Scorpion", a.Side(2, -100).transform.position, "scorpionFake", 1);
+            e.Snake = TestScene.Creature<Snake>("Snake", a.Side(4, 50).transform.position, "snakeFake", 1);
             e.Snake.m_DestroyEffectPrefab = Host.MakePrefab(new GameObject("Puff"));
             ((GameObject)e.Snake.m_DestroyEffectPrefab).AddComponent<ParticleSystem>();
-            ChoiceMenu.ChoiceSet set = new ChoiceMenu.ChoiceSet { Name = "switchStand", Icons = new Sprite[4] };
-            a.Menu.m_ChoiceSets = a.Menu.m_ChoiceSets.Concat(new[] { set }).ToArray();
-            StandSwitch sw = e.Switch = TestScene.Obj<StandSwitch>("Switch", Side(a, 3, 150, -50).transform.position, "switchStand", 0, "switchtypes", "wood rock");
-            sw.m_GeneratedResource = new GameObject("Placeholder");
-            sw.m_GeneratedResource.transform.position = Side(a, 5, 250, 50).transform.position;
-            GameObject[] p = Enumerable.Range(0, 8).Select(i => TestScene.Sprite("part" + i, sw.transform.position, 10, 10)).ToArray();
-            foreach (GameObject g in p)
-                g.AddComponent<FrameAssist>().Frame = 1;
-            for (int i = 4; i < 8; i++)
-            {
-                p[i].SetActive(i == 7);
-                p[i].transform.parent = sw.transform;
-                Host.MakePrefab(p[i - 4]).AddComponent<Obstacle>();
-            }
-            sw.m_ToolResPrefab = p[0];
-            sw.m_SeedResPrefab = p[1];
-            sw.m_WoodResPrefab = p[2];
-            sw.m_RockResPrefab = p[3];
-            sw.m_SwitchWheelA = p[4];
-            sw.m_SwitchWheelB = p[5];
-            sw.m_SwitchWheelAnim = p[6];
-            sw.m_SwitchIcon = p[7];
+            e.Switch = a.SwitchStand(a.Side(3, -50).transform.position, a.Side(5, 50).transform.position, 0, "switchtypes", "wood rock");
         });
         return e;
     }
@@ -246,13 +189,11 @@ public class SaveTests
         TestScene.Begin("e09");
         E09 e = BuildE09();
         Tap(e.A.Van);
-        Tap(e.Switch);
-        Host.Advance(0.2f);
-        Host.Click(e.A.Menu.Buttons[1].transform.position);
+        e.A.Choose(e.Switch, 1);
         foreach (Component c in new Component[] { e.Trader, e.Pier, e.Stand, e.Snake, e.Scorpion, e.Wood })
             Tap(c);
-        Run(() => e.Trader.ObjectLevelObject.BalanceID == "traderTrader" && e.Pier.Level == 1 && e.Stand.Level == 1 && e.Switch.Level == 1
-            && !e.Snake && !e.Scorpion && UnityEngine.Object.FindObjectsOfType<Worker>().Any(w => w.isCarrying()));
+        TestScene.RunUntil(() => e.Trader.ObjectLevelObject.BalanceID == "traderTrader" && e.Pier.Level == 1 && e.Stand.Level == 1 && e.Switch.Level == 1
+            && !e.Snake && !e.Scorpion && UnityEngine.Object.FindObjectsOfType<Worker>().Any(w => w.isCarrying()), 60);
         Application.LoadLevel("levelMenu");
         Host.Frame();
         Application.LoadLevel("e09");
@@ -268,8 +209,7 @@ public class SaveTests
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Worker>().Count(w => !(w is Securityguard)));
         Assert.False(e.Wood.isDead());
         Assert.False(e.Snake || e.Scorpion);
-        Assert.Equal(new[] { 9, 30, 6, 5, 10 }, new[] { ResourceType.Tool, ResourceType.Seed, ResourceType.Wood, ResourceType.Rock, ResourceType.Cash }
-            .Select(Res.GetResource));
+        Assert.Equal(new[] { 9, 30, 6, 5, 10 }, TestScene.Counts());
         Assert.Empty(Host.Errors);
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -54,18 +53,9 @@ public class VillaTests
         buyButton.m_BuySprite = Host.MakeSprite("buy", new Vector2(40, 40));
         buyButton.m_ChangeSprite = Host.MakeSprite("change", new Vector2(40, 40));
 
-        GameObject choiceButton = Host.MakePrefab(TestScene.Sprite("villaChoiceButton", Vector3.zero, 20, 20));
-        choiceButton.AddComponent<CircleCollider2D>();
-        Child(choiceButton, "icon", Vector3.zero, 16);
-        ChoiceMenuBtn btn = choiceButton.AddComponent<ChoiceMenuBtn>();
-        btn.m_FadeInTime = btn.m_FadeOutTime = 0.1f;
-        btn.m_MoveTime = 1000f;
         GameObject choice = Host.MakePrefab(new GameObject("villaChoiceMenu"));
-        ChoiceMenu choiceMenu = choice.AddComponent<ChoiceMenu>();
-        choiceMenu.m_Button = choiceButton;
-        choiceMenu.m_Radius = 60;
-        choiceMenu.m_ChoiceSets = Elements.Select((e, i) => new ChoiceMenu.ChoiceSet { Name = e,
-            Icons = Enumerable.Range(1, Designs[i]).Select(d => Host.MakeSprite(e + "Icon" + d, new Vector2(16, 16))).ToArray() }).ToArray();
+        TestScene.AddChoiceMenu(choice, Elements.Select((e, i) => new ChoiceMenu.ChoiceSet { Name = e,
+            Icons = Enumerable.Range(1, Designs[i]).Select(d => Host.MakeSprite(e + "Icon" + d, new Vector2(16, 16))).ToArray() }));
 
         GameObject tutorial = Host.MakePrefab(TestScene.Sprite("villaTutorial", new Vector3(0, -300, 0), 200, 60));
         Child(tutorial, "tutorialText", new Vector3(0, -300, 0)).AddComponent<TextMesh>();

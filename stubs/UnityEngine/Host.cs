@@ -128,7 +128,7 @@ namespace UnityEngine
         public static GameObject MakePrefab(GameObject go)
         {
             bool was = go.activeInHierarchy;
-            go.transform.SetParent(null, true);
+            go.transform.parent = null;
             go.m_IsPrefab = true;
             StandInScene.ActiveChanged(go, was);
             return go;

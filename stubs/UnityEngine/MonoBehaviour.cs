@@ -27,8 +27,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool m_BehStarted;
 
-        public MonoBehaviour() { }
-
         public void Invoke(string methodName, float time) { StandInScheduler.AddInvoke(this, methodName, time); }
         public void CancelInvoke() { StandInScheduler.CancelInvokes(this, null); }
         public void CancelInvoke(string methodName) { StandInScheduler.CancelInvokes(this, methodName); }
@@ -38,15 +36,13 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            MethodInfo m = value != null
-                ? StandInMessages.Find(GetType(), methodName, 1, value) ?? StandInMessages.Find(GetType(), methodName, 0, null)
-                : StandInMessages.Find(GetType(), methodName, 0, null) ?? StandInMessages.Find(GetType(), methodName, 1, null);
+            MethodInfo m = StandInMessages.Find(GetType(), methodName, value == null ? 0 : 1);
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started on " + GetType().Name);
                 return null;
             }
-            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
+            var routine = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
             return StandInScheduler.Start(this, routine, methodName);
         }
         public void StopCoroutine(string methodName) { StandInScheduler.Stop(this, c => c.m_Name == methodName); }
@@ -78,7 +74,7 @@ namespace UnityEngine
         private const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly Dictionary<(Type, string, int), MethodInfo> s_Cache = new Dictionary<(Type, string, int), MethodInfo>();
 
-        internal static MethodInfo Find(Type type, string name, int argCount, object arg)
+        internal static MethodInfo Find(Type type, string name, int argCount)
         {
             MethodInfo found;
             var key = (type, name, argCount);
@@ -93,14 +89,12 @@ namespace UnityEngine
                         }
                 s_Cache[key] = found;
             }
-            if (found != null && argCount == 1 && arg != null && !found.GetParameters()[0].ParameterType.IsInstanceOfType(arg))
-                return null;
             return found;
         }
 
         internal static void Call(MonoBehaviour mb, string name)
         {
-            MethodInfo m = Find(mb.GetType(), name, 0, null);
+            MethodInfo m = Find(mb.GetType(), name, 0);
             if (m != null)
                 Invoke(m, mb, null);
         }
@@ -144,15 +138,15 @@ namespace UnityEngine
             s_Invokes.Add(new PendingInvoke { Target = mb, Name = name, Due = Time.time + Math.Max(delay, 0f) });
         }
 
-        internal static void CancelInvokes(MonoBehaviour mb, string name)
+        // mb's Invokes of that method, or of any method when name is null.
+        private static Predicate<PendingInvoke> Of(MonoBehaviour mb, string name)
         {
-            s_Invokes.RemoveAll(i => ReferenceEquals(i.Target, mb) && (name == null || i.Name == name));
+            return i => ReferenceEquals(i.Target, mb) && (name == null || i.Name == name);
         }
 
-        internal static bool IsInvoking(MonoBehaviour mb, string name)
-        {
-            return s_Invokes.Exists(i => ReferenceEquals(i.Target, mb) && (name == null || i.Name == name));
-        }
+        internal static void CancelInvokes(MonoBehaviour mb, string name) { s_Invokes.RemoveAll(Of(mb, name)); }
+
+        internal static bool IsInvoking(MonoBehaviour mb, string name) { return s_Invokes.Exists(Of(mb, name)); }
 
         internal static void RunInvokes()
         {
@@ -163,7 +157,7 @@ namespace UnityEngine
                 s_Invokes.Remove(i);
                 if (i.Target.m_ObjDestroyed)
                     continue;
-                MethodInfo m = StandInMessages.Find(i.Target.GetType(), i.Name, 0, null);
+                MethodInfo m = StandInMessages.Find(i.Target.GetType(), i.Name, 0);
                 if (m == null)
                     Debug.LogError("Trying to Invoke method: " + i.Target.GetType().Name + "." + i.Name + " couldn't be called.");
                 else

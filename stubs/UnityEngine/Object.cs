@@ -85,7 +85,7 @@ namespace UnityEngine
         internal bool m_IsPrefab;
         private readonly Transform m_Transform;
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             m_Transform = new Transform();
@@ -93,8 +93,6 @@ namespace UnityEngine
             m_Transform.m_CompAwoken = true;
             m_Components.Add(m_Transform);
             StandInScene.Register(this);
-            foreach (Type t in components)
-                AddComponent(t);
         }
 
         public Transform transform { get { return m_Transform; } }
@@ -223,31 +221,31 @@ namespace UnityEngine
         }
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-
-        public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
         public int childCount { get { return m_Children.Count; } }
 
-        public void SetParent(Transform newParent, bool worldPositionStays)
+        // The world position, rotation and scale stay.
+        public Transform parent
         {
-            if (ReferenceEquals(newParent, m_Parent))
-                return;
-            for (Transform t = newParent; (object)t != null; t = t.m_Parent)
-                if (ReferenceEquals(t, this))
-                    throw new InvalidOperationException("a transform cannot be its own ancestor");
-            Vector3 pos = position, scale = lossyScale;
-            Quaternion rot = rotation;
-            bool was = gameObject.activeInHierarchy;
-            m_Parent?.m_Children.Remove(this);
-            m_Parent = newParent;
-            m_Parent?.m_Children.Add(this);
-            if (worldPositionStays)
+            get { return m_Parent; }
+            set
             {
+                if (ReferenceEquals(value, m_Parent))
+                    return;
+                for (Transform t = value; (object)t != null; t = t.m_Parent)
+                    if (ReferenceEquals(t, this))
+                        throw new InvalidOperationException("a transform cannot be its own ancestor");
+                Vector3 pos = position, scale = lossyScale;
+                Quaternion rot = rotation;
+                bool was = gameObject.activeInHierarchy;
+                m_Parent?.m_Children.Remove(this);
+                m_Parent = value;
+                m_Parent?.m_Children.Add(this);
                 Vector3 ps = (object)m_Parent == null ? Vector3.one : m_Parent.lossyScale;
                 m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
                 rotation = rot;
                 position = pos;
+                StandInScene.ActiveChanged(gameObject, was);
             }
-            StandInScene.ActiveChanged(gameObject, was);
         }
 
         internal void AttachTo(Transform p)

@@ -75,7 +75,7 @@ namespace UnityEngine
         internal static System.Random s_Random = new System.Random(0);
 
         public static float value { get { return (float)(s_Random.Next(0, int.MaxValue) / (double)(int.MaxValue - 1)); } }
-        public static float Range(float min, float max) { return min + (max - min) * Math.Min(value, 1f); }
+        public static float Range(float min, float max) { return min + (max - min) * value; }
         public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
     }
 
@@ -114,8 +114,8 @@ namespace UnityEngine
             public string Value { get; set; }
         }
 
+        // Read from the file on first use; Forget() when persistentDataPath changes.
         private static Dictionary<string, Entry> s_Data;
-        private static string s_LoadedFrom;
 
         private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
 
@@ -124,9 +124,8 @@ namespace UnityEngine
             get
             {
                 string file = FilePath;
-                if (s_Data == null || s_LoadedFrom != file)
+                if (s_Data == null)
                 {
-                    s_LoadedFrom = file;
                     s_Data = File.Exists(file)
                         ? JsonSerializer.Deserialize<Dictionary<string, Entry>>(File.ReadAllText(file))
                         : new Dictionary<string, Entry>();
@@ -182,10 +181,8 @@ namespace UnityEngine
         private static void Error(string text)
         {
             Host.Errors.Add(text);
-            Write("Error: ", text);
+            Console.Error.WriteLine("Error: " + (text ?? "Null"));
         }
-
-        private static void Write(string prefix, object message) { Console.Error.WriteLine(prefix + (message ?? "Null")); }
     }
 
     public struct LayerMask
@@ -241,21 +238,26 @@ namespace UnityEngine
         {
             if (m_Locale != null && methodName == "getDisplayLanguage")
                 return (T)(object)DisplayLanguage(m_Locale);
-            throw new NotSupportedException("AndroidJavaObject." + methodName + " is not bridged off the device");
+            throw NotBridged(methodName);
         }
 
         public T CallStatic<T>(string methodName, params object[] args)
         {
             if (this is AndroidJavaClass && methodName == "getDefault")
                 return (T)(object)new AndroidJavaObject(CultureInfo.CurrentUICulture);
-            throw new NotSupportedException("AndroidJavaObject." + methodName + " is not bridged off the device");
+            throw NotBridged(methodName);
         }
 
         public T GetStatic<T>(string fieldName)
         {
             if (this is AndroidJavaClass && fieldName == "US")
                 return (T)(object)new AndroidJavaObject(CultureInfo.GetCultureInfo("en-US"));
-            throw new NotSupportedException("AndroidJavaObject." + fieldName + " is not bridged off the device");
+            throw NotBridged(fieldName);
+        }
+
+        private static NotSupportedException NotBridged(string member)
+        {
+            return new NotSupportedException("AndroidJavaObject." + member + " is not bridged off the device");
         }
 
         // The English name of the culture's language, without the country: "German" for de-AT.

@@ -48,7 +48,7 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 StandInMessages.Call(mb, "Awake");
-                if (mb.m_BehEnabled && !mb.m_ObjDestroyed && mb.m_OwnerObject.activeInHierarchy)
+                if (Runs(mb))
                     StandInMessages.Call(mb, "OnEnable");
             }
         }
@@ -97,17 +97,19 @@ namespace UnityEngine
 
         internal static void EnabledChanged(Behaviour b)
         {
-            if (b is MonoBehaviour mb && mb.m_CompAwoken && !mb.m_ObjDestroyed && mb.m_OwnerObject.activeInHierarchy)
+            if (b is MonoBehaviour mb && Live(mb))
                 StandInMessages.Call(mb, mb.m_BehEnabled ? "OnEnable" : "OnDisable");
         }
 
-        private static bool Runs(MonoBehaviour mb) { return !mb.m_ObjDestroyed && mb.m_BehEnabled && mb.m_OwnerObject.activeInHierarchy; }
+        // Awoken, not destroyed and in the active scene; Runs: enabled too.
+        private static bool Live(MonoBehaviour mb) { return mb.m_CompAwoken && !mb.m_ObjDestroyed && mb.m_OwnerObject.activeInHierarchy; }
+        private static bool Runs(MonoBehaviour mb) { return Live(mb) && mb.m_BehEnabled; }
 
         internal static void RunStarts()
         {
             for (int round = 0; round < 100; round++)
             {
-                MonoBehaviour[] waiting = s_Behaviours.FindAll(mb => mb.m_CompAwoken && !mb.m_BehStarted && Runs(mb)).ToArray();
+                MonoBehaviour[] waiting = s_Behaviours.FindAll(mb => !mb.m_BehStarted && Runs(mb)).ToArray();
                 if (waiting.Length == 0)
                     return;
                 foreach (MonoBehaviour mb in waiting)
@@ -129,7 +131,7 @@ namespace UnityEngine
         internal static void SendToAll(string message)
         {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                if (mb.m_CompAwoken && !mb.m_ObjDestroyed && mb.m_OwnerObject.activeInHierarchy)
+                if (Live(mb))
                     StandInMessages.Call(mb, message);
         }
 
@@ -287,7 +289,6 @@ namespace UnityEngine
             var pairs = new List<KeyValuePair<Component, Component>>();
             GameObject copy = CloneTree(source, map, pairs);
             copy.name = source.name + "(Clone)";
-            copy.transform.localScale = source.transform.localScale;
             copy.transform.rotation = rotation ?? source.transform.rotation;
             copy.transform.position = position ?? source.transform.position;
             foreach (var p in pairs)

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 /// <summary>
@@ -19,9 +18,7 @@ public class iTween : MonoBehaviour
 {
     public enum EaseType
     {
-        linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic,
-        easeInExpo, easeOutExpo, easeInOutExpo,
-        easeInBack, easeOutBack, easeInOutBack
+        linear, easeInOutQuad, easeInOutExpo, easeInOutBack
     }
 
     public enum LoopType { none, pingPong }
@@ -37,7 +34,6 @@ public class iTween : MonoBehaviour
     private LoopType m_Loop;
     private bool m_IgnoreTimeScale, m_IncludeChildren = true, m_Started, m_Finished, m_Done;
     private string m_OnComplete;
-    private object m_OnCompleteParams;
     private GameObject m_OnCompleteTarget;
     // Vectors: per axis, whether the caller gave a value (MoveTo/ScaleTo keep the others; By-tweens add 0).
     private readonly float[] m_Arg = new float[4];
@@ -51,7 +47,6 @@ public class iTween : MonoBehaviour
     public static Hashtable Hash(params object[] args)
     {
         Hashtable table = new Hashtable();
-        if (args == null) return table;
         if (args.Length % 2 != 0) throw new ArgumentException("iTween.Hash needs key/value pairs");
         for (int i = 0; i < args.Length; i += 2) table[args[i]] = args[i + 1];
         return table;
@@ -70,15 +65,13 @@ public class iTween : MonoBehaviour
     public static void Stop(GameObject target) { Stop(target, null); }
 
     /// <summary>Ends the object's tweens of one type: "move", "scale", "rotate" or "color" (FadeTo and
-    /// ColorTo), or a method name such as "FadeTo".</summary>
+    /// ColorTo).</summary>
     public static void Stop(GameObject target, string type)
     {
         if (!target) return;
         foreach (iTween tween in target.GetComponents<iTween>())
         {
-            if (tween.m_Done) continue;
-            if (type == null || string.Equals(type, tween.m_Kind, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(type, tween.m_Mode.ToString(), StringComparison.OrdinalIgnoreCase))
+            if (!tween.m_Done && (type == null || string.Equals(type, tween.m_Kind, StringComparison.OrdinalIgnoreCase)))
                 tween.End();
         }
     }
@@ -89,8 +82,7 @@ public class iTween : MonoBehaviour
         // The caller's table is only read here: callers keep and change theirs between tweens.
         Dictionary<string, object> a = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         if (args != null)
-            foreach (DictionaryEntry e in args)
-                if (e.Key != null) a[e.Key.ToString()] = e.Value;
+            foreach (DictionaryEntry e in args) a[e.Key.ToString()] = e.Value;
         iTween tween = target.AddComponent<iTween>();
         tween.Setup(mode, a);
     }
@@ -105,32 +97,26 @@ public class iTween : MonoBehaviour
         object v;
         m_Time = a.TryGetValue("time", out v) && v != null ? Num(v) : 1f;
         m_Delay = a.TryGetValue("delay", out v) && v != null ? Num(v) : 0f;
-        m_Ease = a.TryGetValue("easetype", out v) && v != null ? ParseEase(v) : EaseType.linear;
-        m_Loop = a.TryGetValue("looptype", out v) && v != null ? ParseLoop(v) : LoopType.none;
+        m_Ease = a.TryGetValue("easetype", out v) && v != null ? Parse<EaseType>(v) : EaseType.linear;
+        m_Loop = a.TryGetValue("looptype", out v) && v != null ? Parse<LoopType>(v) : LoopType.none;
         m_IgnoreTimeScale = a.TryGetValue("ignoretimescale", out v) && v != null && Bool(v);
         if (a.TryGetValue("includechildren", out v) && v != null) m_IncludeChildren = Bool(v);
         m_OnComplete = a.TryGetValue("oncomplete", out v) && v != null ? v.ToString() : null;
-        a.TryGetValue("oncompleteparams", out m_OnCompleteParams);
-        m_OnCompleteTarget = gameObject;
-        if (a.TryGetValue("oncompletetarget", out v) && v != null)
-            m_OnCompleteTarget = v is GameObject go ? go : v is Component c ? c.gameObject : gameObject;
+        m_OnCompleteTarget = a.TryGetValue("oncompletetarget", out v) && v is GameObject go ? go : gameObject;
 
-        string vectorKey = mode == Mode.MoveTo ? "position" : mode == Mode.ScaleTo ? "scale" : "amount";
         if (mode == Mode.ColorTo && a.TryGetValue("color", out v) && v is Color col)
         {
             SetArg(0, col.r); SetArg(1, col.g); SetArg(2, col.b); SetArg(3, col.a);
         }
-        else if (mode != Mode.FadeTo && mode != Mode.ColorTo && a.TryGetValue(vectorKey, out v) && v != null)
+        else if ((mode == Mode.MoveTo || mode == Mode.ScaleTo)
+            && a.TryGetValue(mode == Mode.MoveTo ? "position" : "scale", out v) && v is Vector3 v3)
         {
-            if (v is Vector3 v3) { SetArg(0, v3.x); SetArg(1, v3.y); SetArg(2, v3.z); }
-            else if (v is Vector2 v2) { SetArg(0, v2.x); SetArg(1, v2.y); }
-            else if (v is Transform t) { Vector3 p = mode == Mode.ScaleTo ? t.localScale : t.position; SetArg(0, p.x); SetArg(1, p.y); SetArg(2, p.z); }
+            SetArg(0, v3.x); SetArg(1, v3.y); SetArg(2, v3.z);
         }
-        string[] keys = mode == Mode.ColorTo ? new[] { "r", "g", "b", "a" } : mode == Mode.FadeTo ? new[] { null, null, null, "alpha" }
-            : new[] { "x", "y", "z", null };
-        for (int i = 0; i < 4; i++)
-            if (keys[i] != null && a.TryGetValue(keys[i], out v) && v != null) SetArg(i, Num(v));
-        if (mode == Mode.FadeTo && !m_ArgSet[3] && a.TryGetValue("amount", out v) && v != null) SetArg(3, Num(v));
+        else if (mode == Mode.FadeTo && a.TryGetValue("alpha", out v) && v != null) SetArg(3, Num(v));
+        else if (mode == Mode.MoveBy || mode == Mode.RotateBy)
+            for (int i = 0; i < 3; i++)
+                if (a.TryGetValue("xyz".Substring(i, 1), out v) && v != null) SetArg(i, Num(v));
 
         m_LastReal = Time.realtimeSinceStartup;
         if (m_Delay <= 0f)
@@ -199,8 +185,7 @@ public class iTween : MonoBehaviour
             else Apply(m_Elapsed / m_Time);
             return;
         }
-        float span = m_Loop == LoopType.pingPong ? 2f * m_Time : m_Time;
-        m_Elapsed %= span;
+        m_Elapsed %= 2f * m_Time; // ping-pong: there and back
         float t = m_Elapsed / m_Time;
         Apply(t > 1f ? 2f - t : t);
     }
@@ -240,69 +225,34 @@ public class iTween : MonoBehaviour
         // Like a message sent by name: every script on the target with that method gets it.
         foreach (MonoBehaviour script in m_OnCompleteTarget.GetComponents<MonoBehaviour>())
         {
-            for (Type type = script.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                MethodInfo method = FindMessage(type);
-                if (method == null) continue;
-                object[] parameters = method.GetParameters().Length == 0 ? null : new[] { m_OnCompleteParams };
-                try { method.Invoke(script, parameters); }
-                catch (TargetInvocationException ex) { ExceptionDispatchInfo.Capture(ex.InnerException).Throw(); }
-                break;
-            }
+            MethodInfo method = StandInMessages.Find(script.GetType(), m_OnComplete, 0);
+            if (method != null) StandInMessages.Invoke(method, script, null);
         }
-    }
-
-    private MethodInfo FindMessage(Type type)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        foreach (MethodInfo m in type.GetMethods(flags))
-            if (m.Name == m_OnComplete && m.GetParameters().Length <= 1) return m;
-        return null;
     }
 
     // ---- values -----------------------------------------------------------------------------------
 
     private static float Num(object v) { return Convert.ToSingle(v, CultureInfo.InvariantCulture); }
 
-    private static bool Bool(object v) { return v is bool b ? b : Convert.ToBoolean(v, CultureInfo.InvariantCulture); }
+    private static bool Bool(object v) { return Convert.ToBoolean(v, CultureInfo.InvariantCulture); }
 
-    private static EaseType ParseEase(object v)
+    // The enum value or its name in any case; anything else gives the first value (linear, none).
+    private static T Parse<T>(object v) where T : struct, Enum
     {
-        if (v is EaseType e) return e;
-        string s = v.ToString();
-        if (Enum.TryParse(s, true, out e) && Enum.IsDefined(typeof(EaseType), e)) return e;
-        // Curves not written here fall back to the quadratic of the same direction.
-        s = s.ToLowerInvariant();
-        return s.Contains("inout") ? EaseType.easeInOutQuad : s.Contains("easein") ? EaseType.easeInQuad
-            : s.Contains("easeout") ? EaseType.easeOutQuad : EaseType.linear;
-    }
-
-    private static LoopType ParseLoop(object v)
-    {
-        if (v is LoopType l) return l;
-        LoopType parsed;
-        return Enum.TryParse(v.ToString(), true, out parsed) && Enum.IsDefined(typeof(LoopType), parsed) ? parsed : LoopType.none;
+        if (v is T e) return e;
+        return Enum.TryParse(v.ToString(), true, out e) && Enum.IsDefined(typeof(T), e) ? e : default(T);
     }
 
     private static float Ease(EaseType ease, float t)
     {
-        const float s = 1.70158f, s2 = s * 1.525f;
+        const float s2 = 1.70158f * 1.525f;
         float u = 1f - t;
         switch (ease)
         {
-            case EaseType.easeInQuad: return t * t;
-            case EaseType.easeOutQuad: return 1f - u * u;
             case EaseType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * u * u;
-            case EaseType.easeInCubic: return t * t * t;
-            case EaseType.easeOutCubic: return 1f - u * u * u;
-            case EaseType.easeInOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - 4f * u * u * u;
-            case EaseType.easeInExpo: return t <= 0f ? 0f : (float)Math.Pow(2, 10 * (t - 1));
-            case EaseType.easeOutExpo: return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
             case EaseType.easeInOutExpo:
                 if (t <= 0f || t >= 1f) return t <= 0f ? 0f : 1f;
                 return t < 0.5f ? 0.5f * (float)Math.Pow(2, 20 * t - 10) : 1f - 0.5f * (float)Math.Pow(2, 10 - 20 * t);
-            case EaseType.easeInBack: return t * t * ((s + 1f) * t - s);
-            case EaseType.easeOutBack: return 1f - u * u * ((s + 1f) * u - s);
             case EaseType.easeInOutBack:
                 return t < 0.5f ? 2f * t * t * ((s2 + 1f) * 2f * t - s2)
                     : 1f - 2f * u * u * ((s2 + 1f) * 2f * u - s2);
