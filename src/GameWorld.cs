@@ -72,6 +72,24 @@ public class GameWorld : Singleton<GameWorld>
             FinishLevel();
     }
 
+    // The clock and the score are part of the level's saved state.
+    public override string UniqueID
+    {
+        get { return "gameWorld"; }
+    }
+
+    public override void Save(StateContext ctx)
+    {
+        ctx["timeLeft"] = m_TimeLeft;
+        ctx["score"] = m_Score;
+    }
+
+    public override void Load(StateContext ctx)
+    {
+        m_TimeLeft = Convert.ToSingle(ctx["timeLeft"]);
+        m_Score = Convert.ToInt32(ctx["score"]);
+    }
+
     // Signed seconds.
     public void ModifyTime(int seconds)
     {

@@ -211,6 +211,14 @@ public class SaveManager : Singleton<SaveManager>
 		}
 	}
 	
+	// The profile (trophy counters, trophies) is kept when the scene ends or the game quits,
+	// unless there is no current player or its profile was removed.
+	private void OnDestroy()
+	{
+		if (File.Exists(m_SavePath + CurrentPlayer + ".sav"))
+			SaveProfile();
+	}
+
 	private void DeleteProfile(string name)
 	{
 		string saveFile = m_SavePath + name + ".sav";

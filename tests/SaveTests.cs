@@ -140,6 +140,7 @@ public class SaveTests
         Assert.Equal("PotAPlant2", a.Plant.PlantType);
         Assert.Equal(2, a.Plant.GrownLevel);
         Assert.Equal(2, Res.GetResource(ResourceType.Seed));
+        Assert.Equal(1, Saves.ProfileData.TrophyPlantCount);
         Assert.Empty(Host.Errors);
     }
 
@@ -194,6 +195,8 @@ public class SaveTests
             Tap(c);
         TestScene.RunUntil(() => e.Trader.ObjectLevelObject.BalanceID == "traderTrader" && e.Pier.Level == 1 && e.Stand.Level == 1 && e.Switch.Level == 1
             && !e.Snake && !e.Scorpion && UnityEngine.Object.FindObjectsOfType<Worker>().Any(w => w.isCarrying()), 60);
+        Singleton<GameWorld>.Instance.addToScore(40);
+        float timeLeft = Singleton<GameWorld>.Instance.TimeLeft;
         Application.LoadLevel("levelMenu");
         Host.Frame();
         Application.LoadLevel("e09");
@@ -210,6 +213,8 @@ public class SaveTests
         Assert.False(e.Wood.isDead());
         Assert.False(e.Snake || e.Scorpion);
         Assert.Equal(new[] { 9, 30, 6, 5, 10 }, TestScene.Counts());
+        Assert.Equal(timeLeft, Singleton<GameWorld>.Instance.TimeLeft, 0.1f);
+        Assert.Equal(40, Singleton<GameWorld>.Instance.Score);
         Assert.Empty(Host.Errors);
     }
 }
