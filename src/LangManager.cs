@@ -93,9 +93,8 @@ public class LangManager : Singleton<LangManager>
     public string GetGoalText(string id)
     {
         string[] strs = GetData(id);
-        // Goal lookups read the second cell, so a goal row with a single cell throws here; the
-        // "#id#" fallback has only one cell too.
-        return strs[1];
+        // Goal lookups read the second cell; a missing id gives the "#id#" fallback's only cell.
+        return m_Data.ContainsKey(id) ? strs[1] : strs[0];
 	}
 
     private string GetGoalNoun(string id)

@@ -254,7 +254,7 @@ public class CreatureTests
         Assert.Empty(Host.Errors);
     }
 
-    static Obstacle Rafts(TestScene.A01 a, string wait, out Field stop)
+    static Obstacle Rafts(TestScene.A01 a, string wait, out Field stop, string resTypes = "Wood")
     {
         Field gate = TestScene.Field("GateField", 150, 100), w0 = TestScene.Field("W0", 300, 150, true);
         Field w1 = TestScene.Field("W1", 225, 150, true), exit = TestScene.Field("Exit", 50, 150, true);
@@ -267,7 +267,8 @@ public class CreatureTests
         GameObject raft = Host.MakePrefab(new GameObject("Raft"));
         foreach (string res in new[] { "Tool", "Wood", "Rock", "Seed" })
             Part(raft, res, res.ToLower() + "ResStandOne").AddComponent<Obstacle>();
-        GameObject coin = Part(raft, "CoinRaft");
+        GameObject coin = Part(raft, "CoinRaft", "Coin");
+        Part(coin, "Coin");
         coin.AddComponent<CircleCollider2D>();
         coin.AddComponent<CoinRaft>();
         Part(raft, "Wake", null, false).AddComponent<ParticleSystem>();
@@ -278,8 +279,8 @@ public class CreatureTests
         go.transform.position = w0.transform.position;
         go.SetActive(false);
         DynamicFields fields = go.AddComponent<DynamicFields>();
-        fields.Keys.AddRange(new[] { "spawnchance", "spawnlimit", "spawntime", "restypes", "raftspeed" });
-        fields.Values.AddRange(new[] { "100", "1", "1 2", "Wood", "100 101" });
+        fields.Keys.AddRange(new[] { "spawnchance", "spawnlimit", "spawntime", "restypes", "raftspeed", "coinprobabs" });
+        fields.Values.AddRange(new[] { "100", "1", "1 2", resTypes, "100 101", "1 0 0" });
         go.AddComponent<RaftSpawner>().m_SpawnPrefab = raft;
         go.SetActive(true);
         TestScene.Obj<RaftGoal>("RaftGoal1", stop.transform.position, null, 0, "raftgoalid", "1", "raftspawnerid", "RaftSpawner1", "raftgateid", "RaftGate1", "raftwaittime", wait);
@@ -354,6 +355,24 @@ public class CreatureTests
         Host.Advance(0.12f);
         Assert.True(gate.isDead());
         TestScene.RunUntil(() => w.IsAtHome);
+        Assert.Empty(Host.Errors);
+    }
+
+    // In coin frenzy the raft carries a coin; a worker collects it for its balance entry's cash.
+    [Fact]
+    public void AWorkerCollectsARaftsCoin()
+    {
+        TestScene.Begin("a01");
+        Singleton<LevelManager>.Instance.CurrentLevel.SpecialValue = "CoinFrenzy";
+        Field stop = null;
+        TestScene.BuildA01(l => { l.Van.name = "Van1"; Rafts(l, "9 9", out stop, "Coin"); });
+        Raft raft = Assert.Single(UnityEngine.Object.FindObjectsOfType<Raft>());
+        TestScene.RunUntil(() => raft.ParentField == stop);
+        Obstacle coin = raft.GeneratedResource();
+        Assert.Equal("Coin", coin.ObjectLevelObject.BalanceID);
+        Host.Click(coin.transform.position);
+        TestScene.RunUntil(() => ResourceManager.Instance.GetResource(ResourceType.Cash) == 11);
+        Assert.False(coin.isDead());
         Assert.Empty(Host.Errors);
     }
 

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,13 +21,16 @@ public class LangGuideTests
         }
     }
 
-    [Fact]
-    public void GermanDeviceReadsTheGermanTable()
+    [Theory]
+    [InlineData("de-DE", SystemLanguage.German, "Karte", "Pflanze 2 von 6 Pflanzen (Beet)")]
+    [InlineData("fr-FR", SystemLanguage.French, "Carte", "Plantez 2 sur 6 plantes (parterre)")]
+    public void DeviceLanguageReadsItsOwnTable(string culture, SystemLanguage language, string map, string goal)
     {
-        LangManager lang = Lang("de-DE");
+        LangManager lang = Lang(culture);
 
-        Assert.Equal(SystemLanguage.German, lang.Language);
-        Assert.Equal("Karte", lang.GetText("villaMapButton"));
+        Assert.Equal(language, lang.Language);
+        Assert.Equal(map, lang.GetText("villaMapButton"));
+        Assert.Equal(goal, lang.GetGoalText("plant", "BedE", 2, 6));
         Assert.Empty(Host.Errors);
     }
 
@@ -76,7 +80,8 @@ public class LangGuideTests
         Assert.Empty(Host.Errors);
 
         Assert.Equal("#noSuchText#", lang.GetText("noSuchText"));
-        Assert.Contains("noSuchText", Assert.Single(Host.Errors));
+        Assert.Equal("#goalNoSuchGoal#", lang.GetGoalText("goalNoSuchGoal"));
+        Assert.Equal(new[] { "noSuchText", "goalNoSuchGoal" }, Host.Errors.Select(e => e.Split('\'')[1]));
     }
 
     // Progress only where more than one is required; noMore and empty [MORE] leave one space.
@@ -88,6 +93,7 @@ public class LangGuideTests
         Assert.Equal("Collect wood logs", lang.GetGoalText("collect", "Wood", 2, 5, true));
         Assert.Equal("Collect one piece of wood", lang.GetGoalText("collect", "Wood", 0, 1));
         Assert.Equal("Collect one piece of wood", lang.GetGoalText("collect", "Wood", 0, 0));
+        Assert.Equal("Plant one pot plant", lang.GetGoalText("plant", "PotA", 0, 1));
 
         lang = Lang("de-DE");
         Assert.Equal("Sammle 2 von 5 Holzscheite (Holz)", lang.GetGoalText("collect", "Wood", 2, 5));
