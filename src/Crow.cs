@@ -74,8 +74,8 @@ public class Crow : ObstacleCreature
         m_FakeObstacle.FakeDead = true;
         m_ParentField = Field.FindNearest(this);
         m_AttackTarget = m_AttackMode && !m_CrowMini ? FindAttackTarget() : null;
-        setAnimation("Fly");
         Goto_simple(m_AttackTarget != null ? m_AttackTarget.ParentField : m_ParentField);
+        setAnimation("Fly");
     }
 
     private Obstacle FindAttackTarget()

@@ -61,8 +61,10 @@ public class Demoguy : Worker {
             }
         }
         
-        // With no matching prefab this uses the explosion from an earlier blast, or none at all.
-        m_Explosion.transform.position = m_ExplodingObject.transform.position;
+        // With no matching prefab this moves the explosion from an earlier blast, if there is one.
+        if (m_Explosion != null) {
+            m_Explosion.transform.position = m_ExplodingObject.transform.position;
+        }
         
         yield return new WaitForSeconds(0.2f);
         

@@ -302,6 +302,11 @@ public class Obstacle : ObjectBase
         m_Working = false;
         m_ProgressBar = null;
         OnActionFinish();
+        // Dead again (an upgrade waits): the next action sends creatures and pays anew.
+        if (isDead())
+        {
+            resetForNextAction();
+        }
     }
 
     /// <summary>

@@ -25,7 +25,11 @@ public class VillaMenu : MonoBehaviour
 		foreach (VillaUpgradeElement upgrade in VillaUpgradeElement.AllUpgrades) {
 			BalanceManager.VillaData villaData = Singleton<BalanceManager>.Instance.GetVillaData(upgrade.gameObject);
 
-			// Unlike HasEnoughMoneyForUpgrades, a null villa data entry is not skipped here.
+			// As in HasEnoughMoneyForUpgrades, an element without villa data is skipped.
+			if (villaData == null) {
+				continue;
+			}
+
 			if (villaData.UpgradeCost <= data.VillaMoneyAmount) {
 				data.VillaFirstTime = true;
 				Singleton<SaveManager>.Instance.SaveProfile();

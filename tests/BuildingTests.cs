@@ -200,6 +200,25 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
+    // A stand under the level's cap is dead again once built: the next click upgrades it, paying again
+    [Fact]
+    public void ABuiltStandIsUpgradedUpToItsLevelCap()
+    {
+        TestScene.A01 a = TestScene.StartA01();
+        Singleton<LevelManager>.Instance.CurrentLevel.WoodStandLev = 2;
+        Res.ChangeResource(ResourceType.Rock, 2);
+        Stand stand = Put<Stand>(a.Side(2, 50), "woodStand");
+        Host.Frame();
+        Tap(stand);
+        TestScene.RunUntil(() => stand.Level == 1);
+        Assert.True(stand.isDead());
+        Tap(stand);
+        TestScene.RunUntil(() => stand.Level == 2);
+        Assert.False(stand.isDead());
+        Assert.Equal(new[] { 0, 6 }, new[] { Res.GetResource(ResourceType.Rock), Res.GetResource(ResourceType.Cash) });
+        Assert.Empty(Host.Errors);
+    }
+
     // J12 StandSwitch: a choice builds it and makes it switch; a later choice spins the wheel for free, counts, and the stand produces the chosen resource
     [Fact]
     public void AStandSwitchIsBuiltByAChoiceAndSwitchedByAnother()
@@ -377,8 +396,9 @@ public class BuildingTests
         pump.gameObject.AddComponent<WaterSpawner>();
         pump.m_BuildIcon = Icon();
         Obstacle puddle = Put<Obstacle>(a.Side(4, 50), "WaterAPlantWater");
-        Waterguy wg = a.AddWaterguy(1);
+        a.WaterStand(1);
         Host.Frame();
+        Waterguy wg = Find<Waterguy>("Waterguy1");
 
         Tap(pump);
         Tap(puddle);

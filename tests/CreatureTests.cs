@@ -17,12 +17,15 @@ public class CreatureTests
         return balanceId != null ? TestScene.Fields(go, balanceId) : go;
     }
 
-    static void Demo(TestScene.A01 a)
+    static void Demo(TestScene.A01 a, bool booms = true)
     {
         a.Side(2, 50);
         Demoguy guy = TestScene.WorkerPrefab<Demoguy>("DemoGuy").GetComponent<Demoguy>();
-        guy.SmallExplosionPrefab = Host.MakePrefab(new GameObject("SmallBoom"));
-        guy.BigExplosionPrefab = Host.MakePrefab(new GameObject("BigBoom"));
+        if (booms)
+        {
+            guy.SmallExplosionPrefab = Host.MakePrefab(new GameObject("SmallBoom"));
+            guy.BigExplosionPrefab = Host.MakePrefab(new GameObject("BigBoom"));
+        }
         TestScene.DemoStand(new Vector3(100, 52, 0), 1, guy.gameObject);
         Host.Frame();
     }
@@ -57,6 +60,20 @@ public class CreatureTests
         Assert.True(AudioManager.Instance.IsPlayingFX("g_tnt_blow"));
         TestScene.RunUntil(() => guy.IsAtHome);
         Assert.False(rock.isDead());
+        Assert.Empty(Host.Errors);
+    }
+
+    // With no explosion prefab the blast still finishes: the object alive again, the guy home.
+    [Fact]
+    public void ABlastWithoutAnExplosionPrefabStillFinishes()
+    {
+        TestScene.A01 a = TestScene.StartA01();
+        Demo(a, false);
+        Obstacle rock = TestScene.Obj<Obstacle>("Rock", new Vector3(150, 52, 0), "DemoSmallRock");
+        Host.Frame();
+        Demoguy guy = Assert.Single(UnityEngine.Object.FindObjectsOfType<Demoguy>());
+        Host.Click(rock.transform.position);
+        TestScene.RunUntil(() => !rock.isDead() && guy.IsAtHome);
         Assert.Empty(Host.Errors);
     }
 
@@ -406,6 +423,7 @@ public class CreatureTests
         Assert.InRange(first.transform.position.x, 90f, 110f);
         Assert.InRange(first.transform.position.y, -15f, -5f);
         Assert.True(first.renderer.material.color.a < 0.1f);
+        Assert.Equal("Fly", Anim(first));
         Host.Advance(0.52f);
         Assert.Equal(1f, first.renderer.material.color.a, 2);
         TestScene.RunUntil(() => Array.TrueForAll(crows, c => c.renderer.enabled));

@@ -31,7 +31,7 @@ public class PlantTests
     {
         TestScene.Begin("a01");
         Plant plant = null;
-        System.Action<TestScene.A01> more = l => plant = TestScene.Obj<Plant>("WaterAPlant1", new Vector3(150, 52, 0), "WaterAPlant");
+        System.Action<TestScene.A01> more = l => { plant = TestScene.Obj<Plant>("WaterAPlant1", new Vector3(150, 52, 0), "WaterAPlant"); l.WaterStand(); };
         TestScene.A01 a = TestScene.BuildA01(more);
         Assert.Equal(1, plant.AvailablePlantLevel);
 
@@ -45,7 +45,7 @@ public class PlantTests
         Assert.Equal(1, TestScene.Frame(plant));
         Assert.True(plant.isDead());
         Worker worker = Object.FindObjectOfType<Worker>();
-        Waterguy guy = a.AddWaterguy();
+        Waterguy guy = Object.FindObjectOfType<Waterguy>();
         int seeds = ResourceManager.Instance.GetResource(ResourceType.Seed), planted = Profile.TrophyPlantCount;
 
         Host.Click(plant.transform.position);

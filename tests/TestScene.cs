@@ -229,16 +229,15 @@ public static class TestScene
             return f;
         }
 
-        /// <summary>A Waterguy of the van standing on road[1], counted as a human resource.</summary>
-        public Waterguy AddWaterguy(int capacity = 3)
+        /// <summary>A built Waterstand beside road[3]; its Waterguy, holding capacity water, comes out when it starts.</summary>
+        public Waterstand WaterStand(int capacity = 3)
         {
             GameObject prefab = WorkerPrefab<Waterguy>("waterguy");
             prefab.GetComponent<Waterguy>().m_WaterCapacity = capacity;
-            Waterguy guy = ((GameObject)UnityEngine.Object.Instantiate(prefab, Road[1].transform.position, Quaternion.identity)).GetComponent<Waterguy>();
-            guy.setHome(Van.GetComponent<HomeObject>());
-            guy.ParentField = Road[1];
-            ResourceManager.Instance.AddHumanResource(HumanResourceType.Waterguy, guy);
-            return guy;
+            Waterstand stand = Obj<Waterstand>("Waterstand", Side(3, -50).transform.position, "waterStand", 1);
+            stand.gameObject.AddComponent<HomeObject>();
+            stand.m_spawnPrefab = prefab;
+            return stand;
         }
 
         /// <summary>A click on target, then on its menu's button.</summary>
