@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The coin a raft carries in coin frenzy, collected like a resource. SetCoins picks which of the children "Coin", "Coin2"
-/// and "Coin3" it shows (and its balance entry of that name, where there is one); "" picks none.
+/// and "Coin3" it shows and takes the balance entry of that name; "" picks none.
 /// </summary>
 public class CoinRaft : Obstacle
 {
@@ -13,7 +13,7 @@ public class CoinRaft : Obstacle
     public void SetCoins(string coinName)
     {
         m_CoinName = coinName;
-        if (coinName != string.Empty && BalanceManager.Instance.GetObjectBalance(coinName) != null)
+        if (coinName != string.Empty)
         {
             switchSubType(coinName, false, false);
         }

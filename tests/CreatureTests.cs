@@ -285,7 +285,6 @@ public class CreatureTests
         foreach (string res in new[] { "Tool", "Wood", "Rock", "Seed" })
             Part(raft, res, res.ToLower() + "ResStandOne").AddComponent<Obstacle>();
         GameObject coin = Part(raft, "CoinRaft", "Coin");
-        Part(coin, "Coin");
         coin.AddComponent<CircleCollider2D>();
         coin.AddComponent<CoinRaft>();
         Part(raft, "Wake", null, false).AddComponent<ParticleSystem>();
