@@ -946,21 +946,21 @@ public class BonusDesignGoals {
 		}
 		
 		
-		// Either condition returns Complete. Fail is reached only when slots 1 and 2 of both rows
-		// hold the named type and slots 3 and 4 of both rows do not.
-		if(
+		// Complete when slots 3 and 4 of both rows hold the named type and slots 1 and 2 do not, or
+		// the other way round; any other arrangement fails.
+		if( !(
 		   list1.ByID(1).PlantType == "WaterEPlant3" || list1.ByID(2).PlantType == "WaterEPlant3" || list1.ByID(3).PlantType != "WaterEPlant3" || list1.ByID(4).PlantType != "WaterEPlant3" 
 		   ||
 		   list2.ByID(1).PlantType == "SpecialEPlant2" || list2.ByID(2).PlantType == "SpecialEPlant2" || list2.ByID(3).PlantType != "SpecialEPlant2" || list2.ByID(4).PlantType != "SpecialEPlant2" 
-		){
+		) ){
 			return BonusResult.Complete;
 		}
 		
-		if(
+		if( !(
 		   list1.ByID(1).PlantType != "WaterEPlant3" || list1.ByID(2).PlantType != "WaterEPlant3" || list1.ByID(3).PlantType == "WaterEPlant3" || list1.ByID(4).PlantType == "WaterEPlant3" 
 		   ||
 		   list2.ByID(1).PlantType != "SpecialEPlant2" || list2.ByID(2).PlantType != "SpecialEPlant2" || list2.ByID(3).PlantType == "SpecialEPlant2" || list2.ByID(4).PlantType == "SpecialEPlant2" 
-		){
+		) ){
 			return BonusResult.Complete;
 		} else {
 			return BonusResult.Fail;

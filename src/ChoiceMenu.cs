@@ -355,9 +355,8 @@ ShowButtons(true, plant.AvailablePlantLevel, plant.GrownLevel, plant.OriginalBal
 			EventManager.Instance.Unbind(this);
 		}
 		for (int i = 0; i < m_Buttons.Length; i++) {
-				// This destroys only the ChoiceMenuBtn component, so the instantiated button
-				// GameObjects are not removed by this call.
-				DestroyImmediate(m_Buttons[i]);
+				// The instantiated button GameObjects go too, parented to the menu or not.
+				DestroyImmediate(m_Buttons[i].gameObject);
 		}
 		m_Buttons = null; //Cim skorej dereferencujem objekt pre Garbage Collector
 	}
@@ -409,7 +408,8 @@ ShowButtons(true, plant.AvailablePlantLevel, plant.GrownLevel, plant.OriginalBal
 			ChoiceMenuBtn button = m_Buttons[i];//dame sa button do premennej
 			button.ChoiceLevel = i + 1; //nastavi sa k nemu level
 			// Each edge hit raises posChanger, and the next try uses index i+2p out of level+2p
-			// slots. That slides the button around the circle to a different angle.
+			// slots. That slides the button around the circle to a different angle. After level
+			// retries the buttons are placed where they land, so a target by the edge cannot loop.
 			float appliedOffset = Fraction(i + posChanger + posChanger, level + posChanger + posChanger, offset, 1f, true); //dopocita sa podiel kruhu
 			Vector2 dir = new Vector2(Mathf.Cos(appliedOffset * 2 * Mathf.PI), Mathf.Sin(appliedOffset * 2 * Mathf.PI)); // zo sucasnej hodnoty cez trigonometriu si zistime smer
 			button.transform.position = new Vector3(center.x + dir.x * radius * 0.5f,
@@ -418,7 +418,7 @@ ShowButtons(true, plant.AvailablePlantLevel, plant.GrownLevel, plant.OriginalBal
 			// The check adds the offset a second time because MoveBy will carry the button one
 			// more half-radius outward. That makes this the button's final x, measured against the
 			// camera's half-width minus a 20 margin.
-			if(button.transform.position.x + dir.x * radius * 0.5f > edge - 20) 
+			if(posChanger < level && button.transform.position.x + dir.x * radius * 0.5f > edge - 20) 
 			{
 				//mimo pravy okraj
 				posChanger++;
@@ -427,7 +427,7 @@ ShowButtons(true, plant.AvailablePlantLevel, plant.GrownLevel, plant.OriginalBal
 				i--;
 				ySide = -1;
 			}
-			else if(button.transform.position.x + dir.x * radius * 0.5f < -edge + 20) 
+			else if(posChanger < level && button.transform.position.x + dir.x * radius * 0.5f < -edge + 20) 
 			{
 				//mimo lavy okraj
 				posChanger++;

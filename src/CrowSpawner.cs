@@ -139,13 +139,15 @@ public class CrowSpawner : StateBehaviour
 
     public void dectivateSpawner()
     {   
-        // The guards make activation idempotent so only one pending Invoke chain exists.
+        // The guards make activation idempotent, and the pending spawn is cancelled, so only one
+        // Invoke chain exists.
         if(!m_SpawnerActive) 
         {
             return;
         }
 
         m_SpawnerActive = false;
+        CancelInvoke("SpawnCrow");
     }
 
     public void ActivateSpawner()
@@ -218,7 +220,7 @@ public class CrowSpawner : StateBehaviour
     {
         if (m_Crows != null) {
             foreach (Crow crow in m_Crows) {
-                Destroy(crow);
+                Destroy(crow.gameObject);
             }
         }
     }

@@ -82,6 +82,12 @@ public class Demostand : Creaturestand
         return false;
     }
 
+    public int TNTCount {
+        get {
+            return m_tntCnt;
+        }
+    }
+
     public int IsComming {
         get {
             return m_isComming;

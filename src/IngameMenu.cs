@@ -63,9 +63,10 @@ public class IngameMenu : Singleton<IngameMenu>
         for (int i = 0; amounts != null && i < amounts.Length && i < RESOURCE_NAMES.Length; i++)
             SpawnIndicator(source, amounts[i], RESOURCE_NAMES[i], reverse, gain, ref row);
 
+        // Special cash is gained through the regular Cash slot, which shows it already.
         for (int i = 0; specialAmounts != null && i < specialAmounts.Length; i++)
         {
-            if (System.Enum.IsDefined(typeof(SpecialResourceType), i))
+            if (i != (int)SpecialResourceType.Cash && System.Enum.IsDefined(typeof(SpecialResourceType), i))
                 SpawnIndicator(source, specialAmounts[i], ((SpecialResourceType)i).ToString(), reverse, gain, ref row);
         }
     }

@@ -32,9 +32,9 @@ public class LevelManager : Singleton<LevelManager>
                 skip--; 
                 continue;
             }
-            // A row needs at least 42 cells: the key plus one cell for each value read below, in
+            // A row needs at least 49 cells: the key plus one cell for each value read below, in
             // the exact order the columns appear.
-            if (entry.Count < 42)
+            if (entry.Count < 49)
                 continue;
 
             // Columns are read by a running index, so adding, removing or moving a column shifts

@@ -89,13 +89,13 @@ public class ProgressBar : MonoBehaviour
 
     public void Show()
     {
-        // Named Show but fades alpha to 0 over 1 second; Hide fades to 1 instantly.
-        iTween.FadeTo(base.gameObject, 0f, 1f);
+        // Show fades alpha to 1 over 1 second; Hide fades to 0 instantly.
+        iTween.FadeTo(base.gameObject, 1f, 1f);
     }
 
     public void Hide()
     {
-        iTween.FadeTo(base.gameObject, 1f, 0f);
+        iTween.FadeTo(base.gameObject, 0f, 0f);
     }
 
     public void OnFinishMove()

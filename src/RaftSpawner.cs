@@ -120,7 +120,7 @@ public class RaftSpawner : StateBehaviour
     {
         GameObject creatureInstance = Instantiate(m_SpawnPrefab, transform.position, Quaternion.identity) as GameObject;
         Raft raft = creatureInstance.GetComponent<Raft>();
-		raft.HasCoin = true;
+		raft.HasCoin = m_HasCoin;
 		
         raft.setHome(GetComponent<HomeObject>());
 		

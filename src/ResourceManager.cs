@@ -268,6 +268,16 @@ public class ResourceManager : Singleton<ResourceManager>
 
 	public int GetSpecialResource(SpecialResourceType type)
 	{
+		switch (type)
+		{
+			case SpecialResourceType.Score:
+				return GameWorld.Instance.Score;
+			case SpecialResourceType.Time:
+				return (int)GameWorld.Instance.TimeLeft;
+			case SpecialResourceType.TNT:
+				return GameWorld.Instance.Demostand == null ? 0 : GameWorld.Instance.Demostand.TNTCount;
+		}
+
 		if (Res[(int)type] == null)
 			return 0;
 
@@ -355,24 +365,23 @@ public class ResourceManager : Singleton<ResourceManager>
 
 			if (!Singleton<AudioManager>.Instance.IsPlayingFX("g_resource_time_gain"))
 				Singleton<AudioManager>.Instance.PlayFX("g_resource_time_gain", source == null ? Vector3.zero : source.transform.position);
-
-			IngameMenu.Instance.SpawnResourceIndicators(source, null, amounts, false, true);
 		}
 
 		int scoreAmount = amounts[(int)SpecialResourceType.Score];
 		if (scoreAmount > 0)
 		{
 			GameWorld.Instance.addToScore(scoreAmount);
-			IngameMenu.Instance.SpawnResourceIndicators(source, null, amounts, false, true);
 		}
 
 		int tntAmount = amounts[(int)SpecialResourceType.TNT];
 		if (tntAmount > 0)
 		{
-			IngameMenu.Instance.SpawnResourceIndicators(source, null, amounts, false, true);
-
 			GameWorld.Instance.Demostand.CollectTNT(tntAmount, false);
 		}
+
+		// One set of indicators for time, score and TNT; cash showed its own through AddResources.
+		if (source != null && (timeAmount > 0 || scoreAmount > 0 || tntAmount > 0))
+			IngameMenu.Instance.SpawnResourceIndicators(source, null, amounts, false, true);
 
 		OnResourceChanged();
 	}
@@ -452,6 +461,7 @@ public class ResourceManager : Singleton<ResourceManager>
 		if (tntAmount < 0)
 		{
 			GameWorld.Instance.Demostand.CollectTNT(tntAmount, reverse);
+			changedResource = true;
 		}
 
 		return changedResource;

@@ -116,14 +116,14 @@ public class SaveManager : Singleton<SaveManager>
 		if (!PlayerPrefs.HasKey("progressbars"))
 			PlayerPrefs.SetInt("progressbars", DEFAULT_PROGRESSBARS);
 
+		Directory.CreateDirectory(Application.persistentDataPath + "/Saves");
+
 		if (!PlayerPrefs.HasKey("currentPlayer")) {
 			CurrentPlayer = string.Empty;
 		} else {
 			if (CurrentPlayer != string.Empty)
 				LoadProfile();
 		}
-
-		Directory.CreateDirectory(Application.persistentDataPath + "/Saves");
 		
 		PlayerPrefs.Save();
 	}
@@ -186,11 +186,12 @@ public class SaveManager : Singleton<SaveManager>
 	{
 		string saveFile = m_SavePath + PlayerPrefs.GetString("currentPlayer") + ".sav";
 		
-		Stream stream = File.Open(saveFile, FileMode.Create);
-		BinaryFormatter bf = new BinaryFormatter();
-		bf.Binder = new VersionDeserializationBinder();
-		bf.Serialize(stream, m_CurrentPlayerData);
-		stream.Close();
+		using (Stream stream = File.Open(saveFile, FileMode.Create)) {
+			BinaryFormatter bf = new BinaryFormatter();
+			bf.Binder = new VersionDeserializationBinder();
+			bf.Serialize(stream, m_CurrentPlayerData);
+			stream.Close();
+		}
 	}
 	
 	public void LoadProfile()
@@ -199,11 +200,12 @@ public class SaveManager : Singleton<SaveManager>
 		Stream stream = null;
 		
 		if (File.Exists(saveFile)) {
-			stream = File.Open(saveFile, FileMode.Open);
-			BinaryFormatter bf = new BinaryFormatter();
-			bf.Binder = new VersionDeserializationBinder();
-			m_CurrentPlayerData = (SaveData)bf.Deserialize(stream);
-			stream.Close();
+			using (stream = File.Open(saveFile, FileMode.Open)) {
+				BinaryFormatter bf = new BinaryFormatter();
+				bf.Binder = new VersionDeserializationBinder();
+				m_CurrentPlayerData = (SaveData)bf.Deserialize(stream);
+				stream.Close();
+			}
 		} else {
 			m_CurrentPlayerData = CreateNewProfile();
 			

@@ -107,7 +107,9 @@ public class Scorpion : ObstacleCreature
             return;
         }
 
-        killYourself();
+        // Already killed (and counted) before the save; it only goes.
+        m_IsAlive = false;
+        base.killYourself();
     }
 
     protected override void UpdateSpeed()

@@ -181,6 +181,7 @@ public class SecurityguardThiefMode : CreatureBase {
 		}
 		CancelInvoke("MoveToTheNextGoal");
 		CancelInvoke("BeginPatroling");
+		m_IsPatroling = false;
 		m_ActingRandomly = false;
 		m_path.Clear();
 		m_data = null;

@@ -67,7 +67,9 @@ public class Snake : ObstacleCreature
             return;
         }
         
-        killYourself();
+        // Already killed (and counted) before the save; it only goes.
+        m_IsAlive = false;
+        base.killYourself();
     }    
 
     //Fake action handling

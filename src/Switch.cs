@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class Switch : Obstacle
 {
-    List<Obstacle> m_GateObjects;
+    List<Obstacle> m_GateObjects = new List<Obstacle>();
 
     protected override void Awake()
     {

@@ -111,11 +111,9 @@ public class VillaUpgradeElement : MonoBehaviour
 				child.renderer.enabled = (child == m_CurrentUpgrade);
 			}
 
-			// The parent sprite is hidden only when the current upgrade asks for it; it is never
-			// re-shown on this branch.
-			if (m_CurrentUpgrade.HideParent) {
-				renderer.enabled = false;
-			}
+			// The parent sprite is hidden only when the current upgrade asks for it, and shown
+			// again otherwise, as after a preview of one that hides it.
+			renderer.enabled = !m_CurrentUpgrade.HideParent;
 		} else {
 			foreach (VillaSubupgradeElement upgrade in m_Upgrades) {
 				upgrade.renderer.enabled = false;
@@ -155,6 +153,7 @@ public class VillaUpgradeElement : MonoBehaviour
 		}
 		if (m_CurrentUpgrade) {
 			m_CurrentUpgrade.renderer.enabled = true;
+			renderer.enabled = !m_CurrentUpgrade.HideParent;
 		} else {
 			renderer.enabled = true;
 		}

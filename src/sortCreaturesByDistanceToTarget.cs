@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Orders creatures by cached distance, but creatures at home in the same home are ordered by
-/// CreatureId instead.
+/// Orders creatures by cached distance; at equal distance creatures at home in the same home are
+/// ordered by CreatureId.
 /// </summary>
 public class sortCreaturesByDistanceToTarget : IComparer<CreatureBase>
 {
@@ -16,21 +16,16 @@ public class sortCreaturesByDistanceToTarget : IComparer<CreatureBase>
     		return 0;
     	}
     	
-        if(a.IsAtHome && b.IsAtHome && a.Home == b.Home) 
-        {
-            // Equal ids at the same home still return -1, so only the same instance compares as
-            // equal.
-            if(a.CreatureId > b.CreatureId) {
-                return 1;
-            }
-            return -1;
-        }
-
         if (a.CachedDistanceToTarget > b.CachedDistanceToTarget) {
             return 1;
         }
         if (a.CachedDistanceToTarget < b.CachedDistanceToTarget) {
             return -1;
+        }
+
+        if(a.IsAtHome && b.IsAtHome && a.Home == b.Home) 
+        {
+            return a.CreatureId.CompareTo(b.CreatureId);
         }
         return 0;
     }

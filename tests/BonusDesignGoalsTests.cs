@@ -66,6 +66,13 @@ public class BonusDesignGoalsTests
         p["PotE1"].GrownLevel = 1;
         Host.LoadedLevelName = "a01";
         Assert.Equal(BonusResult.Neutral, BonusDesignGoals.CurrentResult());
+
+        // bd_e10 on water and special slots 1-4: Complete only with the named types in slots 1-2 or 3-4 of both rows.
+        Host.LoadedLevelName = "e10";
+        Assert.Equal(BonusResult.Fail, BonusDesignGoals.CurrentResult());
+        foreach (string slot in new[] { "WaterE3", "WaterE4", "SpecialE3", "SpecialE4" })
+            p[slot].GrownLevel = slot[0] == 'W' ? 3 : 2;
+        Assert.Equal(BonusResult.Complete, BonusDesignGoals.CurrentResult());
         Assert.Empty(Host.Errors);
     }
 }

@@ -414,7 +414,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Switch, ExploraModeGate: a shut gate blocks the way; the finished lever sounds and opens every "gateobj" gate
+    // J12 Switch, ExploraModeGate: a shut gate blocks the way; the finished lever sounds and opens every "gateobj" gate, a lever with none opens nothing
     [Fact]
     public void ALeverOpensItsGates()
     {
@@ -436,6 +436,10 @@ public class BuildingTests
         Assert.False(gate2.isDead());
         Host.Frame();
         Assert.True(beyond.IsReachable);
+        Switch bare = Put<Switch>(a.Side(3, 50), "lever");
+        Host.Frame();
+        Tap(bare);
+        TestScene.RunUntil(() => !bare.isDead());
         Assert.Empty(Host.Errors);
     }
 

@@ -106,7 +106,7 @@ public class ChoiceMenuTests
         Assert.Empty(Host.Errors);
     }
 
-    // ShowWithPositionCheck turns a button that would end past the camera's edge (less 20) back inside the view.
+    // ShowWithPositionCheck turns a button that would end past the camera's edge (less 20) back inside the view, and gives up on a target past the edge.
     [Fact]
     public void ShowWithPositionCheckKeepsTheButtonsInView()
     {
@@ -116,6 +116,9 @@ public class ChoiceMenuTests
         Host.Advance(0.2f);
         Assert.True(Vector3.Distance(new Vector3(-10, -52, 0), a.Menu.Buttons[0].transform.position) < 0.01f);
         Assert.True(Vector3.Distance(new Vector3(50, -112, 0), a.Menu.Buttons[1].transform.position) < 0.01f);
+        // A target past the edge: the retries end and the three buttons are shown.
+        a.Menu.ShowWithPositionCheck(a.Storage, true, 3, 0, "PotAPlant");
+        Assert.True(Shown(a.Menu.Buttons[2]));
         Assert.Empty(Host.Errors);
     }
 }

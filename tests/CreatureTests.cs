@@ -319,6 +319,7 @@ public class CreatureTests
         Assert.InRange(Time.time - started, 1f, 2.06f);
         Obstacle wood = raft.GeneratedResource();
         Assert.Equal("Wood", wood.name);
+        Assert.False(raft.HasCoin);
         Assert.True(wood.isDead());
         Assert.True(gate.isDead());
         Assert.False(stop.IsReachable);

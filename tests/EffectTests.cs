@@ -39,7 +39,7 @@ public class EffectTests
         Assert.InRange(p.y, y - tol, y + tol);
     }
 
-    // The bar stands 30 (creature) or 40 (stand) above, its golden bar grows from the left edge, then it is gone.
+    // The bar stands 30 (creature) or 40 (stand) above, its golden bar grows from the left edge, then it is gone; Hide hides it at once, Show fades it in.
     [Fact]
     public void ProgressBarFillsFromLeftEdgeThenDestroysItself()
     {
@@ -53,6 +53,10 @@ public class EffectTests
         Near(100, 90, b.transform.position);
         Near(80, 80, gold.position);
         Assert.Equal(0f, gold.localScale.x);
+        ProgressBar barB = b.GetComponent<ProgressBar>();
+        barB.Hide();
+        Assert.Equal(0f, A(b));
+        barB.Show();
 
         Host.Advance(0.5f);
         Assert.InRange(gold.localScale.x, 0.48f, 0.52f);
@@ -60,6 +64,7 @@ public class EffectTests
         Host.Advance(0.54f);
         Assert.True(a == null);
         Assert.True(b != null);
+        Assert.Equal(1f, A(b));
         Assert.InRange(goldB.localScale.x, 0.5f, 0.55f);
         Host.Advance(1f);
         Assert.True(b == null);

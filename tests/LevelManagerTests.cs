@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -65,5 +67,11 @@ public class LevelManagerTests
 
         Assert.Equal("levelMenu", manager.LevelID);
         Assert.Null(manager.CurrentLevel);
+
+        // A row cut short of the 49 cells read is skipped, not read past its end.
+        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "short.txt"), "key\nshort" + new string('\t', 44));
+        Assert.Null(new ShortRows().getLevelData("short"));
     }
+
+    class ShortRows : LevelManager { public ShortRows() { _source = "short"; } }
 }

@@ -109,7 +109,7 @@ public class ResourceTests
         Assert.Empty(Host.Errors);
     }
 
-    // special gains: cash to the Cash count, time to the level time, score to the score, TNT to the Demostand and back
+    // special gains: cash to the Cash count, time to the level time, score to the score, TNT to the Demostand and back; GetSpecialResource reads each back
     [Fact]
     public void SpecialResourcesGoWhereTheyBelong()
     {
@@ -134,6 +134,8 @@ public class ResourceTests
         rm.AddSpecialResources(new[] { 0, 0, 3, 0, 0 }, source);
         TextMesh counter = stand.GetComponentInChildren<TextMesh>();
         Assert.Equal("3", counter.text);
+        Assert.Equal(new[] { 50, (int)(time + 20), 3, 17 }, new[] { rm.GetSpecialResource(SpecialResourceType.Score),
+            rm.GetSpecialResource(SpecialResourceType.Time), rm.GetSpecialResource(SpecialResourceType.TNT), rm.GetSpecialResource(SpecialResourceType.Cash) });
         rm.SubtractAllResources(new int[5], new[] { 0, 0, -2, 0, 0 }, false);
         Assert.Equal("1", counter.text);
         rm.SubtractAllResources(new int[5], new[] { 0, 0, -2, 0, 0 }, true);

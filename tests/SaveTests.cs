@@ -33,6 +33,12 @@ public class SaveTests
         Assert.Equal(250, data.VillaMoneyAmount);
         Assert.True(data.HasUpgrade("villaUpFountain"));
         Assert.Equal(new[] { "trophyRealVan1" }, data.Trophies);
+
+        // With the Saves folder gone, the next start makes the current player a new profile.
+        Directory.Delete(SavePath(""), true);
+        TestScene.Restart("levelMenu");
+        Assert.Equal(0, Saves.ProfileData.VillaMoneyAmount);
+        Assert.True(File.Exists(SavePath("Ann.sav")));
         Assert.Empty(Host.Errors);
     }
 
@@ -183,7 +189,7 @@ public class SaveTests
         return e;
     }
 
-    // Each kind of saved object is back after another level was loaded; killed creatures remove themselves.
+    // Each kind of saved object is back after another level was loaded; killed creatures remove themselves, not counted again.
     [Fact]
     public void EveryKindOfSavedObjectComesBack()
     {
@@ -212,6 +218,7 @@ public class SaveTests
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Worker>().Count(w => !(w is Securityguard)));
         Assert.False(e.Wood.isDead());
         Assert.False(e.Snake || e.Scorpion);
+        Assert.Equal(2, Saves.ProfileData.TrophyAnimalCount);
         Assert.Equal(new[] { 9, 30, 6, 5, 10 }, TestScene.Counts());
         Assert.Equal(timeLeft, Singleton<GameWorld>.Instance.TimeLeft, 0.1f);
         Assert.Equal(40, Singleton<GameWorld>.Instance.Score);
