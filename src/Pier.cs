@@ -26,7 +26,7 @@ public class Pier : LevelingObstacle
         Utils.SetVisible(this.m_UpgradeIcon, false);
         Utils.SetVisible(this.m_BuildIcon, false);
         // The level's PierLev caps how far this pier can be upgraded.
-        this.m_maxLevel = Singleton<global::LevelManager>.Instance.CurrentLevel.PierLev;
+        this.m_maxLevel = Singleton<LevelManager>.Instance.CurrentLevel.PierLev;
         // A saved frame above zero means the pier already stands, so it counts as built before any
         // action finishes.
         this.m_bPierBuilt = (this.m_FrameAssist.Frame > 0);

@@ -89,7 +89,7 @@ public class Plant : Obstacle
         {
             this.m_TypeLocked = true;
             this.m_CanChangeType = true;
-            base.Invoke("C04_registerGoal", 0f);
+            Invoke("C04_registerGoal", 0f);
         }
         base.Start();
         this.m_originalBalanceID = this.m_LevelObject.BalanceID;
@@ -99,23 +99,20 @@ public class Plant : Obstacle
         {
             this.m_OriginalCreatureTypesList.Add(keyValuePair.Key, keyValuePair.Value);
         }
-        string s = this.m_LevelObject.BalanceID;
+        string balanceID = this.m_LevelObject.BalanceID;
         // Strips the trailing "plant" from the balance ID, e.g. "cornplant" gives "corn", to match
         // the names in AvailablePlants.
-        string text = s.Substring(0, s.Length - "plant".Length);
-        string[] array = Singleton<global::LevelManager>.Instance.CurrentLevel.AvailablePlants.Split(new char[]
-        {
-                ' '
-        }, StringSplitOptions.RemoveEmptyEntries);
+        string plantName = balanceID.Substring(0, balanceID.Length - "plant".Length);
+        string[] availablePlants = Singleton<LevelManager>.Instance.CurrentLevel.AvailablePlants.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         this.m_AvailablePlantLevel = 1;
         // AvailablePlants is read as name/level pairs, e.g. "corn 3 rice 2" gives corn level 3; an
         // unlisted plant keeps level 1.
-        for (int i = 0; i < array.Length; i += 2)
+        for (int i = 0; i < availablePlants.Length; i += 2)
         {
-            if (string.Equals(text, array[i], StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(plantName, availablePlants[i], StringComparison.OrdinalIgnoreCase))
             {
-                // A name at the end without a level makes array[i + 1] out of range.
-                this.m_AvailablePlantLevel = Utils.ToInt(array[i + 1], 1);
+                // A name at the end without a level makes availablePlants[i + 1] out of range.
+                this.m_AvailablePlantLevel = Utils.ToInt(availablePlants[i + 1], 1);
                 break;
             }
         }
@@ -157,7 +154,7 @@ public class Plant : Obstacle
         // CanChangeType is briefly cleared so the goal event counts this plant, since IgnoreGoal
         // returns true while it is set.
         this.m_CanChangeType = false;
-        Singleton<global::EventManager>.Instance.Trigger(GameEvent.ObjectActionFinish, this);
+        Singleton<EventManager>.Instance.Trigger(GameEvent.ObjectActionFinish, this);
         this.m_CanChangeType = true;
     }
 
@@ -267,21 +264,21 @@ public class Plant : Obstacle
         {
             if (!this.CanChangeType)
             {
-                SaveData profileData2 = Singleton<SaveManager>.Instance.ProfileData;
-                ++profileData2.TrophyWateringCount;
+                SaveData profileData = Singleton<SaveManager>.Instance.ProfileData;
+                ++profileData.TrophyWateringCount;
                 Singleton<SocialManager>.Instance.ReportAchievement("trophyRealWatering", 1);
-                int trophyWateringCount = profileData2.TrophyWateringCount;
+                int trophyWateringCount = profileData.TrophyWateringCount;
                 if (trophyWateringCount == 10)
                 {
-                    profileData2.UnlockTrophy("trophyRealWatering", 1);
+                    profileData.UnlockTrophy("trophyRealWatering", 1);
                 }
                 else if (trophyWateringCount == 100)
                 {
-                    profileData2.UnlockTrophy("trophyRealWatering", 2);
+                    profileData.UnlockTrophy("trophyRealWatering", 2);
                 }
                 else if (trophyWateringCount == 250)
                 {
-                    profileData2.UnlockTrophy("trophyRealWatering", 3);
+                    profileData.UnlockTrophy("trophyRealWatering", 3);
                 }
             }
             // Counters reset while water is still owed so the next watering starts from zero.
@@ -301,7 +298,7 @@ public class Plant : Obstacle
             this.resetCreatureCounters();
         }
 
-        Singleton<global::EventManager>.Instance.Trigger(GameEvent.PlantActionFinished, this);
+        Singleton<EventManager>.Instance.Trigger(GameEvent.PlantActionFinished, this);
     }
 
     protected override int getLivingOverlayFrame()

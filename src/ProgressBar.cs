@@ -20,21 +20,19 @@ public class ProgressBar : MonoBehaviour
     
     private void Awake()
     {
-        foreach (object obj in base.transform)
+        foreach (Transform child in transform)
         {
-            Transform transform = (Transform)obj;
-            string name = transform.name;
-            if (name == "GoldenBar")
+            if (child.name == "GoldenBar")
             {
-                this.m_GoldenBar = transform.gameObject;
+                this.m_GoldenBar = child.gameObject;
             }
         }
         // Needs a SpriteRenderer and a child named "GoldenBar"; without either Awake throws.
-        this.m_Width = (base.renderer as SpriteRenderer).sprite.bounds.size.x;
+        this.m_Width = (renderer as SpriteRenderer).sprite.bounds.size.x;
         // The golden bar starts at zero width at the left edge, half the sprite width left of
         // centre.
         this.m_GoldenBar.transform.localScale = new Vector3(0f, 1f, 1f);
-        this.m_GoldenBar.transform.position = new Vector3(-this.m_Width / 2f, 0f, 0f) + base.transform.position;
+        this.m_GoldenBar.transform.position = new Vector3(-this.m_Width / 2f, 0f, 0f) + transform.position;
         this.m_ActionTime = 0f;
     }
 
@@ -53,7 +51,7 @@ public class ProgressBar : MonoBehaviour
 
     public void SetPosition(Vector3 position)
     {
-        base.transform.position = position;
+        transform.position = position;
     }
 
     public void SetTime(float time)
@@ -61,48 +59,29 @@ public class ProgressBar : MonoBehaviour
         this.m_ActionTime = time;
         // Moving to the bar's centre while scaling to full width keeps its left edge fixed; the
         // move finishing calls OnFinishMove.
-        Hashtable args = iTween.Hash(new object[]
-        {
-            "time",
-            time,
-            "position",
-            base.transform.position,
-            "easetype",
-            iTween.EaseType.linear,
-            "oncomplete",
-            "OnFinishMove",
-            "oncompletetarget",
-            base.gameObject
-        });
-        Hashtable args2 = iTween.Hash(new object[]
-        {
-            "time",
-            time,
-            "scale",
-            Vector3.one,
-            "easetype",
-            iTween.EaseType.linear
-        });
-        iTween.MoveTo(this.m_GoldenBar, args);
-        iTween.ScaleTo(this.m_GoldenBar, args2);
+        Hashtable moveArgs = iTween.Hash("time", time, "position", transform.position, "easetype", iTween.EaseType.linear,
+            "oncomplete", "OnFinishMove", "oncompletetarget", gameObject);
+        Hashtable scaleArgs = iTween.Hash("time", time, "scale", Vector3.one, "easetype", iTween.EaseType.linear);
+        iTween.MoveTo(this.m_GoldenBar, moveArgs);
+        iTween.ScaleTo(this.m_GoldenBar, scaleArgs);
     }
 
     public void Show()
     {
         // Show fades alpha to 1 over 1 second; Hide fades to 0 instantly.
-        iTween.FadeTo(base.gameObject, 1f, 1f);
+        iTween.FadeTo(gameObject, 1f, 1f);
     }
 
     public void Hide()
     {
-        iTween.FadeTo(base.gameObject, 0f, 0f);
+        iTween.FadeTo(gameObject, 0f, 0f);
     }
 
     public void OnFinishMove()
     {
         iTween.Stop(this.m_GoldenBar);
         // The bar lives for one action; a new bar is needed for each.
-        UnityEngine.Object.Destroy(base.gameObject);
+        Destroy(gameObject);
     }
 
     public void OnDestroy()

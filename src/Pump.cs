@@ -29,9 +29,8 @@ public class Pump : Obstacle
         base.Start();
         // The build icon shows only while the pump still needs to be built.
         Utils.SetVisible(this.m_BuildIcon, this.isDead());
-        this.m_WaterSpawner = base.GetComponent<WaterSpawner>();
-        WaterSpawner.OnWaterSpawnEndDelegate d = new WaterSpawner.OnWaterSpawnEndDelegate(OnWaterSpawnEnd);
-        this.m_WaterSpawner.RegisterOnWaterSpawnEndDelegate(d);
+        this.m_WaterSpawner = GetComponent<WaterSpawner>();
+        this.m_WaterSpawner.RegisterOnWaterSpawnEndDelegate(OnWaterSpawnEnd);
         this.Reserved = false;
     }
 

@@ -50,9 +50,8 @@ public class Raft : ObstacleCreature
         // Slots 0 to 4 hold Tool, Wood, Rock, Seed and CoinRaft children; SelectResource uses the
         // same order.
         this.m_ResourceList = new Obstacle[5];
-        foreach (object obj in base.gameObject.transform)
+        foreach (Transform transform in gameObject.transform)
         {
-            Transform transform = (Transform)obj;
             string name = transform.name;
             if (name != null)
             {
@@ -166,7 +165,7 @@ public class Raft : ObstacleCreature
             // instead of at once.
             if (!this.m_Resource.isDead())
             {
-                base.Invoke("MakeCurrentGateDead", 0.4f);
+                Invoke("MakeCurrentGateDead", 0.4f);
             }
             else
             {
@@ -181,7 +180,7 @@ public class Raft : ObstacleCreature
             this.Goto(goal);
             if (this.m_TargetField != null)
             {
-                this.m_Wake.startRotation = 0.017453292f * (this.GetDirection() + 90f);
+                this.m_Wake.startRotation = Mathf.Deg2Rad * (this.GetDirection() + 90f);
             }
             this.m_Wake.Play();
             // Plays the sail sound only on the final leg with the resource still uncollected.
@@ -214,30 +213,30 @@ public class Raft : ObstacleCreature
         }
         if(!Singleton<AudioManager>.Instance.IsPlayingFX("g_raft_moor")) Singleton<AudioManager>.Instance.PlayFX("g_raft_moor");
         Vector2 raftWaitTime = this.m_parentSpawner.GetWaitTime(this.m_CurrentPathId);
-        float y = UnityEngine.Random.Range(raftWaitTime.x, raftWaitTime.y);
+        float waitTime = UnityEngine.Random.Range(raftWaitTime.x, raftWaitTime.y);
         if (this.HasCoin)
         {
             this.m_Coin.GetComponent<CircleCollider2D>().enabled = true;
         }
         this.m_Resource.EnableCollision = true;
         this.m_Resource.ParentField = target;
-        this.m_Resource.ControllingCreature = base.GetComponent<Raft>();
+        this.m_Resource.ControllingCreature = GetComponent<Raft>();
         // The path index advances after scheduling the departure, so the next move targets the
         // following goal.
-        base.Invoke("MoveToNextGoal", y);
+        Invoke("MoveToNextGoal", waitTime);
         this.m_CurrentPathId++;
     }
 
     public override void OnFakeActionStarted()
     {
         // Work on the carried resource holds the raft at the stop; finishing sends it on at once.
-        base.CancelInvoke("MoveToNextGoal");
+        CancelInvoke("MoveToNextGoal");
         base.OnFakeActionStarted();
     }
 
     public override void OnFakeActionFinished()
     {
-        base.Invoke("MoveToNextGoal", 0f);
+        Invoke("MoveToNextGoal", 0f);
         this.m_Resource.makeAlive();
         base.OnFakeActionFinished();
     }
@@ -249,20 +248,20 @@ public class Raft : ObstacleCreature
 
     public void GenerateNewResource(string res)
     {
-        // Splitting on an empty separator set splits on whitespace, so "Wood Rock" picks one of
+        // Splitting with no separator splits on whitespace, so "Wood Rock" picks one of
         // the two at random.
-        string[] array = res.Split(new char[0]);
-        int num = array.Length;
+        string[] resources = res.Split();
+        int count = resources.Length;
         this.HideAllResources();
-        if (num > 1)
+        if (count > 1)
         {
-            int index = UnityEngine.Random.Range(0, num);
-            string name = array[index];
+            int index = UnityEngine.Random.Range(0, count);
+            string name = resources[index];
             this.SelectResource(name);
         }
         else
         {
-            this.SelectResource(array[0]);
+            this.SelectResource(resources[0]);
         }
         this.RaftFadeTo(false, true);
     }
@@ -270,25 +269,25 @@ public class Raft : ObstacleCreature
     public void GenerateNewCoin(Vector3 coinProbabs)
     {
         // Weights are cumulative: (2,1,1) gives Coin for 0 to 1, Coin2 for 2, Coin3 for 3.
-        int num = (int)coinProbabs.x;
-        int num2 = num + (int)coinProbabs.y;
-        int num3 = num2 + (int)coinProbabs.z;
-        int num4 = UnityEngine.Random.Range(0, num3);
+        int coinLimit = (int)coinProbabs.x;
+        int coin2Limit = coinLimit + (int)coinProbabs.y;
+        int coin3Limit = coin2Limit + (int)coinProbabs.z;
+        int roll = UnityEngine.Random.Range(0, coin3Limit);
         // If all weights are zero, Random.Range returns 0 and the empty string is passed on.
-        string open = string.Empty;
-        if (num4 < num)
+        string coinName = string.Empty;
+        if (roll < coinLimit)
         {
-            open = "Coin";
+            coinName = "Coin";
         }
-        else if (num4 < num2)
+        else if (roll < coin2Limit)
         {
-            open = "Coin2";
+            coinName = "Coin2";
         }
-        else if (num4 < num3)
+        else if (roll < coin3Limit)
         {
-            open = "Coin3";
+            coinName = "Coin3";
         }
-        this.m_Coin.SetCoins(open);
+        this.m_Coin.SetCoins(coinName);
         this.HideAllResources();
         this.SelectResource("CoinRaft");
         this.RaftFadeTo(false, true);
@@ -305,20 +304,20 @@ public class Raft : ObstacleCreature
         {
             // Fraction of the current segment covered; at 1 or more the raft snaps to its end and
             // steps to the next segment.
-            float num = (Time.time - this.m_data.StartTime) * (float)this.m_Speed * WORKER_SPEED_MOD / this.m_data.Length;
-            if (num >= 1f)
+            float done = (Time.time - this.m_data.StartTime) * this.m_Speed * WORKER_SPEED_MOD / this.m_data.Length;
+            if (done >= 1f)
             {
-                base.transform.position = Vector3.Lerp(this.m_data.Begin, this.m_data.End, 1f);
+                transform.position = Vector3.Lerp(this.m_data.Begin, this.m_data.End, 1f);
                 this.Step();
             }
             else
             {
-                base.transform.position = Vector3.Lerp(this.m_data.Begin, this.m_data.End, num);
+                transform.position = Vector3.Lerp(this.m_data.Begin, this.m_data.End, done);
             }
         }
-        if (base.renderer != null && base.renderer.enabled)
+        if (renderer != null && renderer.enabled)
         {
-            this._sfx.Update(base.transform);
+            this._sfx.Update(transform);
         }
     }
 
@@ -327,19 +326,18 @@ public class Raft : ObstacleCreature
         base.Step();
         if (this.m_TargetField != null)
         {
-            // 0.017453292 converts degrees to radians so the wake trails behind the heading.
-            this.m_Wake.startRotation = 0.017453292f * (this.GetDirection() + 90f);
+            // The wake trails behind the heading.
+            this.m_Wake.startRotation = Mathf.Deg2Rad * (this.GetDirection() + 90f);
         }
     }
 
     public float GetDirection()
     {
-        Vector2 vector = this.m_TargetField.transform.position;
-        int num = 360;
-        float num2 = 360f / (float)num;
-        // 57.29578 converts radians to degrees; the result is a whole-degree heading from 0 to
-        // 359.
-        return (float)(num / 2 - (int)((Mathf.Atan2(base.transform.position.y - vector.y, base.transform.position.x - vector.x) * 57.29578f - 90f - num2 / 2f) / num2)) % (float)num;
+        Vector2 target = this.m_TargetField.transform.position;
+        int directions = 360;
+        float stepAngle = 360f / directions;
+        // The result is a whole-degree heading from 0 to 359.
+        return (directions / 2 - (int)((Mathf.Atan2(transform.position.y - target.y, transform.position.x - target.x) * Mathf.Rad2Deg - 90f - stepAngle / 2f) / stepAngle)) % directions;
     }
 
     public void setDirection(int direction)
@@ -352,7 +350,7 @@ public class Raft : ObstacleCreature
         {
             direction -= 16;
         }
-        this.m_Wake.startRotation = 0.017453292f * ((float)direction * -22.5f - 90f);
+        this.m_Wake.startRotation = Mathf.Deg2Rad * (direction * -22.5f - 90f);
     }
 
     protected override void OnDestroy()
@@ -372,18 +370,10 @@ public class Raft : ObstacleCreature
         {
             alpha = 0f;
         }
-        Hashtable ht = iTween.Hash(new object[]
-        {
-            "time",
-            time,
-            "alpha",
-            alpha,
-            "includechildren",
-            false
-        });
+        Hashtable ht = iTween.Hash("time", time, "alpha", alpha, "includechildren", false);
         // Stops running fades first so a new fade is not mixed with an old one.
-        iTween.Stop(base.gameObject);
-        iTween.FadeTo(base.gameObject, ht);
+        iTween.Stop(gameObject);
+        iTween.FadeTo(gameObject, ht);
         if (this.m_Resource != null)
         {
             iTween.Stop(this.m_Resource.gameObject);

@@ -19,49 +19,49 @@ public class RaftGoal : ObjectBase
     //<methods>
     protected override void Awake()
     {
-        DynamicFields component = base.GetComponent<DynamicFields>();
-        Utils.SetVisible(base.gameObject, false);
-        if (component != null)
+        DynamicFields df = GetComponent<DynamicFields>();
+        Utils.SetVisible(gameObject, false);
+        if (df != null)
         {
-            if (component.HasField("raftgateid"))
+            if (df.HasField("raftgateid"))
             {
                 // Gate and spawner are found by GameObject name from the level's dynamic fields.
-                this.RaftGateObj = GameObject.Find(component.GetValue("raftgateid").ToString());
+                this.RaftGateObj = GameObject.Find(df.GetValue("raftgateid").ToString());
             }
             else
             {
                 this.RaftGateObj = null;
             }
-            if (component.HasField("raftgoalid"))
+            if (df.HasField("raftgoalid"))
             {
-                this.RaftGoalId = Utils.ToInt(component.GetValue("raftgoalid"), 0);
+                this.RaftGoalId = Utils.ToInt(df.GetValue("raftgoalid"), 0);
             }
             else
             {
                 Debug.LogError("Raft spawner error: no raftgoalid value set");
             }
-            if (component.HasField("raftspawnerid"))
+            if (df.HasField("raftspawnerid"))
             {
-                this.RaftSpawnerObj = GameObject.Find(component.GetValue("raftspawnerid").ToString());
+                this.RaftSpawnerObj = GameObject.Find(df.GetValue("raftspawnerid").ToString());
             }
             else
             {
                 Debug.LogError("Raft spawner error: no raftspawnerid value set");
             }
-            if (component.HasField("raftwaittime"))
+            if (df.HasField("raftwaittime"))
             {
-                Vector2 vector = Utils.ToVector2(component.GetValue("raftwaittime"));
-                this.RaftWaitTime = vector;
-                this.RaftWaitTimeMin = vector.x;
-                this.RaftWaitTimeMax = vector.y;
+                Vector2 waitTime = Utils.ToVector2(df.GetValue("raftwaittime"));
+                this.RaftWaitTime = waitTime;
+                this.RaftWaitTimeMin = waitTime.x;
+                this.RaftWaitTimeMax = waitTime.y;
             }
             else
             {
                 // No wait time means the raft leaves a stop at once.
-                Vector2 vector2 = new Vector2(0f, 0f);
-                this.RaftWaitTime = vector2;
-                this.RaftWaitTimeMin = vector2.x;
-                this.RaftWaitTimeMax = vector2.y;
+                Vector2 noWait = new Vector2(0f, 0f);
+                this.RaftWaitTime = noWait;
+                this.RaftWaitTimeMin = noWait.x;
+                this.RaftWaitTimeMax = noWait.y;
             }
         }
         base.Awake();
