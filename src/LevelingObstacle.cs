@@ -31,11 +31,11 @@ public class LevelingObstacle : Obstacle
 
 	public override void Load(StateContext ctx)
 	{
-		int num = Convert.ToInt32(ctx["level"]);
+		int savedLevel = Convert.ToInt32(ctx["level"]);
 		// Skipping an unchanged level avoids a redundant SetFrame call.
-		if (m_level != num)
+		if (m_level != savedLevel)
 		{
-			setLevel(num, false);
+			setLevel(savedLevel, false);
 		}
 		base.Load(ctx);
 	}

@@ -117,7 +117,7 @@ public class SecurityguardThiefMode : CreatureBase {
 			if(wTimeMin != 0 && wTimeMax != 0) {
 				int wTime = UnityEngine.Random.Range(wTimeMin, wTimeMax);
 				setIdle();
-			  	Invoke("MoveToTheNextGoal", (float)wTime);
+			  	Invoke("MoveToTheNextGoal", wTime);
 			} else {
 			  	MoveToTheNextGoal();
 			}			

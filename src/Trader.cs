@@ -78,23 +78,23 @@ public class Trader : Obstacle
         m_TradeSpecialValues[4] = 0;
 
         if (tradeString != null) {
-            string[] nums = tradeString.Split(new char[] { ' ' });
+            string[] tokens = tradeString.Split(new char[] { ' ' });
 
             string type = string.Empty;
-            int num = 0;
+            int amount = 0;
             // The field is read as name/amount pairs, e.g. "wood -5 cash 10"; "time" fills special
             // slot 1.
-            for (int i = 0; i < nums.Length; i += 2) {
-                type = nums[i].ToLower();
-                num = Convert.ToInt16(nums[i + 1]);
+            for (int i = 0; i < tokens.Length; i += 2) {
+                type = tokens[i].ToLower();
+                amount = Convert.ToInt16(tokens[i + 1]);
 
                 switch (type) {
-                    case "tool":    m_TradeValues[0] = num;  break;
-                    case "seed":    m_TradeValues[1] = num;  break;
-                    case "wood":    m_TradeValues[2] = num;  break;
-                    case "rock":    m_TradeValues[3] = num;  break;
-                    case "cash":    m_TradeValues[4] = num;  break;
-                    case "time":    m_TradeSpecialValues[1] = num;  break;
+                    case "tool":    m_TradeValues[0] = amount;  break;
+                    case "seed":    m_TradeValues[1] = amount;  break;
+                    case "wood":    m_TradeValues[2] = amount;  break;
+                    case "rock":    m_TradeValues[3] = amount;  break;
+                    case "cash":    m_TradeValues[4] = amount;  break;
+                    case "time":    m_TradeSpecialValues[1] = amount;  break;
                 }
             }
         } else {

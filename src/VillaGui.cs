@@ -429,13 +429,13 @@ public class VillaGui : MonoBehaviour
     {
         if (GetUpgradeLevel("villaUpFountain") > 0)
         {
-            GameObject gameObject = GameObject.Find("villaFountainWater");
-            gameObject.renderer.enabled = true;
+            GameObject fountainWater = GameObject.Find("villaFountainWater");
+            fountainWater.renderer.enabled = true;
         }
         else
         {
-            GameObject gameObject = GameObject.Find("villaFountainWater");
-            gameObject.renderer.enabled = false;
+            GameObject fountainWater = GameObject.Find("villaFountainWater");
+            fountainWater.renderer.enabled = false;
         }
     }
 

@@ -231,12 +231,12 @@ namespace UnityEngine
                 Finish(co);
                 return;
             }
-            object y = co.m_Routine.Current;
-            if (y is WaitForSeconds w)
+            object yielded = co.m_Routine.Current;
+            if (yielded is WaitForSeconds w)
                 co.m_WaitUntil = Time.time + w.m_Seconds;
-            else if (y is Coroutine other && !other.m_Done)
+            else if (yielded is Coroutine other && !other.m_Done)
                 co.m_WaitFor = other;
-            else if (y is IEnumerator nested)
+            else if (yielded is IEnumerator nested)
             {
                 Coroutine child = Start(co.m_Owner, nested, null);
                 if (child != null && !child.m_Done)
