@@ -6,7 +6,7 @@ public class ActionFlowTests
 {
     static ResourceManager Res { get { return ResourceManager.Instance; } }
 
-    // J13: a click on a wood pile sends the worker; it walks, works getWorkTime(), carries the wood to the storage, goes home.
+    // A click on a wood pile sends the worker; it walks, works getWorkTime(), carries the wood to the storage, goes home.
     [Fact]
     public void AClickedPileIsWorkedAndItsGainsCarriedToTheStorage()
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 public class BonusDesignGoalsTests
 {
-    // J8: level a02's rule stays Neutral until its three pots are planted, then is Complete for types 2, 1, 2.
+    // Level a02's rule stays Neutral until its three pots are planted, then is Complete for types 2, 1, 2.
     [Fact]
     public void ALevelsRuleIsNeutralUntilAllSlotsArePlantedThenComplete()
     {

@@ -32,7 +32,7 @@ public class BuildingTests
         return TestScene.DemoStand(a.Side(2, 50).transform.position, 1, TestScene.WorkerPrefab<Demoguy>("DemoGuy"));
     }
 
-    // J12 Creaturestand/Securitystand: a built stand's guard at neighbour 0, homed and counted; building one spawns another; happy end
+    // Creaturestand/Securitystand: a built stand's guard at neighbour 0, homed and counted; building one spawns another; happy end
     [Fact]
     public void SecuritystandsSpawnTheirGuards()
     {
@@ -65,7 +65,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Demostand: it is the world's stand, spawns DemoGuy1, and its counter shows the TNT its guy collects
+    // Demostand: it is the world's stand, spawns DemoGuy1, and its counter shows the TNT its guy collects
     [Fact]
     public void TheDemostandCountsTheTntItsGuyCollects()
     {
@@ -121,7 +121,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Pier, LevelingObstacle: built it lets creatures through with one boat; the upgrade to PierLev takes "pier2", a boat more, counts an upgrade
+    // Pier, LevelingObstacle: built it lets creatures through with one boat; the upgrade to PierLev takes "pier2", a boat more, counts an upgrade
     [Fact]
     public void APierIsBuiltThenUpgradedToThePierLevel()
     {
@@ -165,7 +165,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Stand: built by a click it produces its resource after the respawn time, glowing while it waits; collected, it produces again
+    // Stand: built by a click it produces its resource after the respawn time, glowing while it waits; collected, it produces again
     [Fact]
     public void AStandProducesItsResourceAgainAfterEachCollection()
     {
@@ -219,7 +219,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 StandSwitch: a choice builds it and makes it switch; a later choice spins the wheel for free, counts, and the stand produces the chosen resource
+    // StandSwitch: a choice builds it and makes it switch; a later choice spins the wheel for free, counts, and the stand produces the chosen resource
     [Fact]
     public void AStandSwitchIsBuiltByAChoiceAndSwitchedByAnother()
     {
@@ -262,7 +262,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Van: level frame+1 with one worker per level, heads in order; the upgrade to VanLev spawns the next head; happy end
+    // Van: level frame+1 with one worker per level, heads in order; the upgrade to VanLev spawns the next head; happy end
     [Fact]
     public void TheVanIsUpgradedAndSpawnsTheNextHead()
     {
@@ -305,7 +305,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Trader: the first action makes it a trader; a trade pays "tradeio" over "tradetime" and counts; damage makes it unbuilt again
+    // Trader: the first action makes it a trader; a trade pays "tradeio" over "tradetime" and counts; damage makes it unbuilt again
     [Fact]
     public void ATraderIsBuiltThenTradesByItsTradeio()
     {
@@ -365,7 +365,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Storage: a click builds it like any obstacle; a worker carrying gains then drops them there and the resources rise
+    // Storage: a click builds it like any obstacle; a worker carrying gains then drops them there and the resources rise
     [Fact]
     public void ABuiltStorageTakesTheGainsWorkersCarry()
     {
@@ -387,7 +387,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Pump: built by a click; a Waterguy out of water reserves the built pump and is filled by its spawner's run, whose end frees the pump
+    // Pump: built by a click; a Waterguy out of water reserves the built pump and is filled by its spawner's run, whose end frees the pump
     [Fact]
     public void ABuiltPumpRefillsTheWaterguyThatComes()
     {
@@ -414,7 +414,7 @@ public class BuildingTests
         Assert.Empty(Host.Errors);
     }
 
-    // J12 Switch, ExploraModeGate: a shut gate blocks the way; the finished lever sounds and opens every "gateobj" gate, a lever with none opens nothing
+    // Switch, ExploraModeGate: a shut gate blocks the way; the finished lever sounds and opens every "gateobj" gate, a lever with none opens nothing
     [Fact]
     public void ALeverOpensItsGates()
     {

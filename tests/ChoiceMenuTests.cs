@@ -6,7 +6,7 @@ public class ChoiceMenuTests
 {
     static bool Shown(Component c) { return c.renderer.enabled; }
 
-    // J10: a click on the plant shows its two buttons round it; a choice builds that level and hides the menu.
+    // A click on the plant shows its two buttons round it; a choice builds that level and hides the menu.
     [Fact]
     public void AClickShowsTheButtonsRoundThePlantAndAChoiceBuildsIt()
     {

@@ -30,7 +30,7 @@ public class CreatureTests
         Host.Frame();
     }
 
-    // J14: a demoguy's finished action on a small demolition object blows it up: dead, explosion at 0.8 s, alive again at 1 s.
+    // A demoguy's finished action on a small demolition object blows it up: dead, explosion at 0.8 s, alive again at 1 s.
     [Fact]
     public void ADemoguyBlowsUpASmallDemolitionObject()
     {
@@ -107,7 +107,7 @@ public class CreatureTests
         Assert.Empty(Host.Errors);
     }
 
-    // J15: the goals hide; the guard patrols them by id, catches the idle thief within 45 units and sends it back, patrols again 2 s later.
+    // The goals hide; the guard patrols them by id, catches the idle thief within 45 units and sends it back, patrols again 2 s later.
     [Fact]
     public void TheThiefModeGuardPatrolsByIdAndSendsTheThiefBack()
     {
@@ -185,7 +185,7 @@ public class CreatureTests
         return scorpion;
     }
 
-    // J16: a scorpion bites a worker stepping onto its field, timed to the worker's speed; a worker's action removes it and counts the trophy.
+    // A scorpion bites a worker stepping onto its field, timed to the worker's speed; a worker's action removes it and counts the trophy.
     [Fact]
     public void AScorpionBitesAWorkerOnItsFieldAndAWorkersActionRemovesIt()
     {
@@ -304,7 +304,7 @@ public class CreatureTests
         return gateObj;
     }
 
-    // J17: a hidden raft sets off after LevelStarted with a wood load, waits at its stop with the gate open (shut as it leaves), returns to the pool, goes again.
+    // A hidden raft sets off after LevelStarted with a wood load, waits at its stop with the gate open (shut as it leaves), returns to the pool, goes again.
     [Fact]
     public void ARaftSailsItsStopsAndReturnsToThePool()
     {
@@ -406,7 +406,7 @@ public class CreatureTests
         return spawner;
     }
 
-    // J18: the spawner makes its hidden crows and releases them one by one within the tolerance, fading in; a crow flies to its field.
+    // The spawner makes its hidden crows and releases them one by one within the tolerance, fading in; a crow flies to its field.
     [Fact]
     public void TheSpawnerReleasesItsHiddenCrowsOneByOne()
     {

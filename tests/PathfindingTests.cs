@@ -23,7 +23,7 @@ public class PathfindingTests
         return string.Join(" ", names);
     }
 
-    // J7: the path goes around a field a dead obstacle blocks and straight on once it is alive; Head is the destination
+    // The path goes around a field a dead obstacle blocks and straight on once it is alive; Head is the destination
     [Fact]
     public void FindPathGoesAroundABlockedField()
     {

@@ -5,7 +5,7 @@ public class PlantTests
 {
     static SaveData Profile { get { return SaveManager.Instance.ProfileData; } }
 
-    // J11: the level's AvailablePlants gives PotA level 2; the click opens the menu, the choice plants PotAPlant2; the 20th planting gives the trophy.
+    // The level's AvailablePlants gives PotA level 2; the click opens the menu, the choice plants PotAPlant2; the 20th planting gives the trophy.
     [Fact]
     public void AChoiceInTheMenuPlantsThatType()
     {

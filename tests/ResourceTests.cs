@@ -23,7 +23,7 @@ public class ResourceTests
         return go ? go.GetComponent<TextMesh>().text : null;
     }
 
-    // J6: a level start fills the counts from the level row; gains raise counts, labels and Gathered and show at the source
+    // A level start fills the counts from the level row; gains raise counts, labels and Gathered and show at the source
     [Fact]
     public void LevelStartShowsTheLevelsResourcesAndGainsAddToThem()
     {
